@@ -1,0 +1,56 @@
+using System.Collections;
+using UnityEngine;
+
+namespace ConstructBotsUI
+{
+	public class NeedFundsController : MonoBehaviour
+	{
+		public event WindowEventHandler onViewProductCodes;
+		
+		public UIImageButton _button;
+		
+		public UISprite _bar;
+		
+		public float _slideFromY = -1f;
+		
+		public float _slideFromDuration = 0.5f;
+		
+		public float _slideToY = -1f;
+		
+		public float _slideToDuration = 0.5f;
+		
+		private void Start()
+		{
+			EventDelegateHelper eventDelegateHelper = _button.gameObject.AddComponent<EventDelegateHelper>();
+			eventDelegateHelper.onClick = (EventDelegateHelper.ClickHandler)System.Delegate.Combine(eventDelegateHelper.onClick, new EventDelegateHelper.ClickHandler(ViewProductCodes));
+			eventDelegateHelper = _bar.gameObject.AddComponent<EventDelegateHelper>();
+			eventDelegateHelper.onClick = (EventDelegateHelper.ClickHandler)System.Delegate.Combine(eventDelegateHelper.onClick, new EventDelegateHelper.ClickHandler(CloseWindow));
+			Hashtable hashtable = new Hashtable();
+			hashtable.Add("Y", _slideFromY);
+			hashtable.Add("time", _slideFromDuration);
+			iTween.MoveFrom(base.gameObject, hashtable);
+		}
+		
+		private void CloseWindow()
+		{
+			Hashtable hashtable = new Hashtable();
+			hashtable.Add("Y", _slideToY);
+			hashtable.Add("time", _slideToDuration);
+			hashtable.Add("onComplete", "onSlideComplete");
+			hashtable.Add("onCompleteTarget", base.gameObject);
+			iTween.MoveTo(base.gameObject, hashtable);
+		}
+		
+		private void ViewProductCodes()
+		{
+			onViewProductCodes(base.gameObject);
+		}
+		
+		private void onSlideComplete()
+		{
+			UnityEngine.Object.Destroy(base.gameObject);
+		}
+		
+		public delegate void WindowEventHandler(GameObject gObj);
+	}
+}
