@@ -136,7 +136,7 @@ public class BattleBotGalleryController : PanelAbstract
     void HandleBotPartManagerBotPartManagerEvent (BotData data, BotPartManager.BotPartManagerEvents bpmEvent)
     {
         switch (bpmEvent) {
-            case BotPartManager.BotPartManagerEvents.BotLoaded:
+            case BotPartManager.BotPartManagerEvents.BotBuildComplete:
                 _botsAdded++;
                 UIGrid uiGrid = parentPanel.gameObject.GetComponent<UIGrid>();
                 uiGrid.Reposition();

@@ -199,7 +199,7 @@ public class BattleEndController : PanelAbstract
 	{
 		switch(bpmEvent)
 		{
-			case(BotPartManager.BotPartManagerEvents.AllPartsAttached):
+			case(BotPartManager.BotPartManagerEvents.BotBuildComplete):
                 botInitCounter++;
                 // "isLocal" is false here, while the slide-out uses local x.
                 iTween.MoveTo(BotPanel,

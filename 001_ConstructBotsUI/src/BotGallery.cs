@@ -82,7 +82,7 @@ public class BotGallery : MonoBehaviour {
 	{
 		switch (bpmEvent)
 		{
-			case BotPartManager.BotPartManagerEvents.loaded:
+			case BotPartManager.BotPartManagerEvents.BotBuildComplete:
 			
 				_botsAdded++;
 			

@@ -603,7 +603,7 @@ public class BuildBotSceneScript : MonoBehaviour
         switch (bpmEvent)
         {
 
-            case BotPartManager.BotPartManagerEvents.Init:
+            case BotPartManager.BotPartManagerEvents.BotBuildComplete:
                 HotSpot[] hotspots;
 
                 hotspots = robot.gameObject.GetComponentsInChildren<HotSpot>();

@@ -1,4 +1,5 @@
 using UnityEngine;
+public delegate void ColorPanelHandler(object source, BuildSceneColorPanel.ColorPanelEventType type, Color color, Colors.ColorNames colorName);
 
 /// <summary>
 /// Colour picker owned by a part panel; raises ColorPanelEvent when a colour checkbox turns on or

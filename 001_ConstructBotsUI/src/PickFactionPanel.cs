@@ -1,4 +1,5 @@
 using UnityEngine;
+public delegate void FactionPanelHandler(object source, BotData.Factions faction);
 
 /// <summary>
 /// Sign-up panel for choosing a faction through two checkboxes; the choice is read through the

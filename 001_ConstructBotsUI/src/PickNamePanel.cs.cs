@@ -24,7 +24,7 @@ public class PickNamePanel : PanelAbstract
 	private string _originalName = string.Empty;
 	private string _selectedName = string.Empty;
 	
-	public event NameChangedHandler NameChangedEvent;
+	public event ConstructBotsUI.NameChangedHandler NameChangedEvent;
 	public string SelectedName { get { return _selectedName; } }
 	
 	void Awake()

@@ -621,7 +621,7 @@ public class ServerHandler : MonoBehaviour
 		// Offline, account and code calls fail with code -1. Bot, user and battle calls report
 		// success and set offlineDataExists so the data can be synced later. Calls not listed,
 		// such as SaveImage, get no callback.
-		if( networkStatus == DataManager.ConnectionStatus.Offline )
+		if( networkStatus == DataManager.ConnectionStatus.OFFLINE )
 		{
 			
 		   switch( callType )

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
+public delegate void ShoppingCartChangedHandler(object source, int cost);
 
 /// <summary>
 /// Holds at most one part per socket and keeps the total price in step with every change.

@@ -85,13 +85,13 @@ public class TrackingUtilWrapper : MonoBehaviour {
 	//------------------------------------------------------------METHODS
 	//----------------------------------------------------------------------
 	
-	public static void trackInteraction(string linkid, string section, string info1, string info2) {
+	public static void trackInteraction(string linkid, string section, string info1, string info2 = "") {
 		// This runs the initialisation before every event, so no separate setup call is needed.
 		standardInits();
 		TrackingUtil.trackInteraction(linkid, section, info1, info2);
 	}
 	
-	public static void trackPage(string section, string page, string info) {
+	public static void trackPage(string section, string page, string info = "") {
 		standardInits();
 		TrackingUtil.trackPage(section,page,info);
 	}

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections;
+public delegate void SnapDragPanelHandler(UIDraggablePanelSnap source, GameObject selectedItem);
 
 /// <summary>
 /// Once drag momentum dies away, this slides every item vertically so the one nearest

@@ -400,10 +400,9 @@ public class UserData
             // Concatenating with "" turns a number or a string into text before parsing.
             _user_id = int.Parse("" + data[KEY_USERID]);
         }
-        // These casts expect experience and money stored as strings; a numeric JSON value would
-        // throw here.
-        _experience = int.Parse((string)data[KEY_EXPERIENCE]);
-        _money = int.Parse((string)data[KEY_MONEY]);
+        // Experience and money may be numbers (the save file) or strings (the server's copy).
+        _experience = int.Parse("" + data[KEY_EXPERIENCE]);
+        _money = int.Parse("" + data[KEY_MONEY]);
         ArrayList parts = (ArrayList)data[KEY_UNUSEDPARTS];
         _unusedParts = MakeUnusedPartsList(parts);
 
@@ -455,9 +454,8 @@ public class UserData
         {
             partId = (string)part_data[KEY_PARTID];
             color = int.Parse(part_data[KEY_PARTCOLOR] as string);
-            // Health must already be a float in the decoded data; colour and isNew must be
-            // strings.
-            health = (float)part_data[KEY_HEALTH];
+            // Health is a number in the decoded data; colour and isNew must be strings.
+            health = System.Convert.ToSingle(part_data[KEY_HEALTH]);
             isNew = bool.Parse(part_data[KEY_ISNEW] as string);
             // Each part copies the catalogue entry for its id and then takes the saved colour,
             // health and new flag.

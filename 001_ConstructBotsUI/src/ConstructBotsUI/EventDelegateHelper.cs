@@ -8,7 +8,7 @@ namespace ConstructBotsUI
 	public class EventDelegateHelper : MonoBehaviour
 	{
 		public delegate void ClickHandler();
-		public event ClickHandler onClick;
+		public ClickHandler onClick;
 		
 		// Use this for initialization
 		private void Start ()

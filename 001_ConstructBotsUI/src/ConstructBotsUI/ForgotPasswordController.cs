@@ -66,11 +66,11 @@ namespace ConstructBotsUI {
 			np.PanelStateChangeEvent += HandlePanelPanelStateChangeEvent;
 		}
 		
-		private void HandlePanelPanelStateChangeEvent (object source, PanelState state)
+		private void HandlePanelPanelStateChangeEvent (object source, PanelAbstract.PanelState state)
 		{
 			// Closing and confirming both copy the picker's name; a close sends back the original
 			// name, empty by default.
-			if (state == PanelState.CloseRequested || state == PanelState.NextPanelRequested) {
+			if (state == PanelAbstract.PanelState.CloseRequested || state == PanelAbstract.PanelState.NextPanelRequested) {
 				
 				GameObject go = (source as CBUI_PickNamePanel).gameObject;
 				UILabel lbl = _buttonUsername.GetComponentInChildren<UILabel>();

@@ -1,0 +1,7 @@
+// Stand-in for the UnityEngine.EventSystems namespace, which the game only imports.
+namespace UnityEngine.EventSystems
+{
+    public interface IEventSystemHandler
+    {
+    }
+}
