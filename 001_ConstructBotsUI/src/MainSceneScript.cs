@@ -102,7 +102,9 @@ public class MainSceneScript : MonoBehaviour
 		}
 		
 		// Queued offline changes are uploaded only once a connection is back; the flag is cleared
-		// only on success, so a failed upload is retried on a later visit.
+		// only on success, so a failed upload is retried on a later visit. It waits for the ad request,
+		// since a call made while the server is busy is dropped.
+		while (ServerHandler.IsBusy) yield return null;
 		if (!DataManager.Instance.isOffline && DataManager.Instance.offlineDataExists)
 		{	ServerHandler serverHandler = ServerHandler.instance;
 			serverHandler.onError += OnUpdateServerError;

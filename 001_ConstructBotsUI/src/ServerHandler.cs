@@ -633,6 +633,8 @@ public class ServerHandler : MonoBehaviour
 				case CallType.CodeCheck2:
 				case CallType.GetUserNames:
 				case CallType.SubmitToHall:
+				case CallType.GetAds:
+				case CallType.CheckUserName:
 				
 					resultHash.Add( KEY_ERROR_CODE, -1 );
 					resultHash.Add( KEY_ERROR_MESSAGE, "Action cannot be completed. No longer connected to the server." );

@@ -10,44 +10,20 @@ namespace UnityEngine
     {
         Default = 0,
         Once = 1,
-        Clamp = 1,
         Loop = 2,
         PingPong = 4,
         ClampForever = 8
     }
 
-    public enum PlayMode
-    {
-        StopSameLayer = 0,
-        StopAll = 4
-    }
-
-    public sealed class AnimationEvent
-    {
-        public float time;
-        public string functionName;
-    }
-
-    // Loaded from a Resources ".anim" text: "length 1.5" and "event 1.2 MethodName" lines.
+    // Loaded from a Resources ".anim" text: "length 1.5", "wrap Loop" and "event 1.2 MethodName" lines.
     public sealed class AnimationClip : Object
     {
         [SerializeField] internal float m_Length;
         [SerializeField] internal WrapMode m_WrapMode;
-        [NonSerialized] internal List<AnimationEvent> events = new List<AnimationEvent>();
-
-        public AnimationClip()
-        {
-        }
+        [NonSerialized] internal List<KeyValuePair<float, string>> events = new List<KeyValuePair<float, string>>();
 
         public float length { get { return m_Length; } }
         public WrapMode wrapMode { get { return m_WrapMode; } set { m_WrapMode = value; } }
-        public float frameRate { get { return 30f; } }
-        public bool legacy { get; set; } = true;
-
-        public void AddEvent(AnimationEvent e)
-        {
-            events.Add(e);
-        }
 
         internal static AnimationClip Parse(string name, string text)
         {
@@ -65,7 +41,7 @@ namespace UnityEngine
                 }
                 else if (p.Length >= 3 && p[0] == "event")
                 {
-                    clip.events.Add(new AnimationEvent { time = float.Parse(p[1], CultureInfo.InvariantCulture), functionName = p[2] });
+                    clip.events.Add(new KeyValuePair<float, string>(float.Parse(p[1], CultureInfo.InvariantCulture), p[2]));
                 }
             }
             return clip;
@@ -74,18 +50,15 @@ namespace UnityEngine
 
     public sealed class AnimationState
     {
-        internal AnimationClip clipRef;
+        internal AnimationClip clip;
         internal float lastEvent = -1f;
 
-        public string name { get; set; }
-        public AnimationClip clip { get { return clipRef; } }
+        public string name { get; internal set; }
         public float speed { get; set; } = 1f;
         public float time { get; set; }
         public bool enabled { get; set; }
-        public float weight { get; set; } = 1f;
         public WrapMode wrapMode { get; set; }
-        public int layer { get; set; }
-        public float length { get { return clipRef.length; } }
+        public float length { get { return clip.length; } }
 
         public float normalizedTime
         {
@@ -94,6 +67,7 @@ namespace UnityEngine
         }
 
         internal bool Loops { get { return wrapMode == WrapMode.Loop || wrapMode == WrapMode.PingPong; } }
+        internal bool Holds { get { return Loops || wrapMode == WrapMode.ClampForever; } }
     }
 
     public sealed class Animation : Behaviour, IEnumerable
@@ -104,6 +78,7 @@ namespace UnityEngine
         public WrapMode wrapMode;
         [NonSerialized] List<AnimationState> states;
 
+        // One state per clip, named after the clip.
         List<AnimationState> States
         {
             get
@@ -111,37 +86,18 @@ namespace UnityEngine
                 if (states is null)
                 {
                     states = new List<AnimationState>();
-                    AddState(clip, null);
-                    if (clips != null)
+                    List<AnimationClip> all = new List<AnimationClip> { clip };
+                    all.AddRange(clips ?? new AnimationClip[0]);
+                    foreach (AnimationClip c in all)
                     {
-                        foreach (AnimationClip c in clips)
+                        if (!(c is null) && !states.Exists(s => s.name == c.name))
                         {
-                            AddState(c, null);
+                            states.Add(new AnimationState { name = c.name, clip = c, wrapMode = c.wrapMode != WrapMode.Default ? c.wrapMode : wrapMode });
                         }
                     }
                 }
                 return states;
             }
-        }
-
-        void AddState(AnimationClip c, string stateName)
-        {
-            stateName = stateName ?? (c is null ? null : c.name);
-            if (!(c is null) && !States.Exists(s => s.name == stateName))
-            {
-                WrapMode mode = c.wrapMode != WrapMode.Default ? c.wrapMode : wrapMode;
-                states.Add(new AnimationState { name = stateName, clipRef = c, wrapMode = mode });
-            }
-        }
-
-        public void AddClip(AnimationClip c, string newName)
-        {
-            AddState(c, newName);
-        }
-
-        public int GetClipCount()
-        {
-            return States.Count;
         }
 
         public AnimationState this[string name]
@@ -167,11 +123,7 @@ namespace UnityEngine
             return !(clip is null) && Play(clip.name);
         }
 
-        public bool Play(PlayMode mode)
-        {
-            return Play();
-        }
-
+        // Like Unity, stops the other states but does not rewind this one.
         public bool Play(string name)
         {
             AnimationState state = this[name];
@@ -181,7 +133,7 @@ namespace UnityEngine
             }
             foreach (AnimationState s in States)
             {
-                if (s != state)
+                if (s != state && s.enabled)
                 {
                     s.enabled = false;
                     s.time = 0f;
@@ -189,21 +141,10 @@ namespace UnityEngine
             }
             if (!state.enabled)
             {
-                state.time = 0f;
-                state.lastEvent = -1f;
+                state.lastEvent = state.time > 0f ? state.time : -1f;
             }
             state.enabled = true;
             return true;
-        }
-
-        public bool Play(string name, PlayMode mode)
-        {
-            return Play(name);
-        }
-
-        public void CrossFade(string name)
-        {
-            Play(name);
         }
 
         public void Stop()
@@ -215,29 +156,9 @@ namespace UnityEngine
             }
         }
 
-        public void Stop(string name)
-        {
-            AnimationState s = this[name];
-            if (s != null)
-            {
-                s.enabled = false;
-                s.time = 0f;
-            }
-        }
-
         public void Rewind()
         {
             foreach (AnimationState s in States)
-            {
-                s.time = 0f;
-                s.lastEvent = -1f;
-            }
-        }
-
-        public void Rewind(string name)
-        {
-            AnimationState s = this[name];
-            if (s != null)
             {
                 s.time = 0f;
                 s.lastEvent = -1f;
@@ -262,13 +183,13 @@ namespace UnityEngine
                 }
                 s.time += dt * s.speed;
                 float length = s.length;
-                while (true)
+                while (s.speed > 0f)
                 {
-                    foreach (AnimationEvent e in s.clipRef.events.ToArray())
+                    foreach (KeyValuePair<float, string> e in s.clip.events.ToArray())
                     {
-                        if (e.time > s.lastEvent && e.time <= s.time && s.enabled)
+                        if (e.Key > s.lastEvent && e.Key <= s.time && s.enabled)
                         {
-                            go.SendMessage(e.functionName, null, SendMessageOptions.RequireReceiver);
+                            go.SendMessage(e.Value, null, SendMessageOptions.RequireReceiver);
                         }
                     }
                     s.lastEvent = s.time;
@@ -279,7 +200,7 @@ namespace UnityEngine
                     s.time -= length;
                     s.lastEvent = -1f;
                 }
-                if (s.time >= length && !s.Loops && s.wrapMode != WrapMode.ClampForever)
+                if ((s.speed > 0f ? s.time >= length : s.time <= 0f) && !s.Holds)
                 {
                     s.enabled = false;
                     s.time = 0f;
@@ -289,40 +210,32 @@ namespace UnityEngine
 
         internal override bool Busy
         {
-            get { return States.Exists(s => s.enabled && s.speed != 0f && !s.Loops && s.wrapMode != WrapMode.ClampForever); }
+            get { return States.Exists(s => s.enabled && s.speed != 0f && !s.Holds); }
         }
     }
 
     public struct AnimatorStateInfo
     {
         internal int hash;
-        internal string fullName;
         internal float norm;
         internal float len;
 
         public int nameHash { get { return hash; } }
         public float normalizedTime { get { return norm; } }
         public float length { get { return len; } }
-        public bool loop { get { return false; } }
-
-        public bool IsName(string name)
-        {
-            return name == fullName || "Base Layer." + name == fullName;
-        }
     }
 
-    // Loaded from a Resources ".controller" text:
+    // Loaded from a Resources ".controller" text; the first state is the default one:
     //   state Idle 1.0 -> Walk                (name, length in seconds, optional next state when it ends)
     //   enter Dance when category=2 index=1   (parameter values that send the Animator into a state)
-    // The first state is the default one.
     public class RuntimeAnimatorController : Object
     {
         internal sealed class State
         {
             internal string name;
-            internal float length;
+            internal float length = 1f;
             internal string next;
-            internal List<KeyValuePair<string, string>> when;
+            internal List<string[]> when;
         }
 
         [NonSerialized] internal List<State> states = new List<State>();
@@ -330,6 +243,17 @@ namespace UnityEngine
         internal State Find(string name)
         {
             return states.Find(s => s.name == name);
+        }
+
+        State Get(string name)
+        {
+            State s = Find(name);
+            if (s is null)
+            {
+                s = new State { name = name };
+                states.Add(s);
+            }
+            return s;
         }
 
         internal static RuntimeAnimatorController Parse(string name, string text)
@@ -340,8 +264,7 @@ namespace UnityEngine
                 string line = raw.Trim();
                 if (line.StartsWith("state "))
                 {
-                    string body = line.Substring(6);
-                    string next = null;
+                    string body = line.Substring(6), next = null;
                     int arrow = body.IndexOf("->", StringComparison.Ordinal);
                     if (arrow >= 0)
                     {
@@ -349,29 +272,18 @@ namespace UnityEngine
                         body = body.Substring(0, arrow).Trim();
                     }
                     int sp = body.LastIndexOf(' ');
-                    State s = c.Find(body.Substring(0, sp).Trim()) ?? new State { name = body.Substring(0, sp).Trim() };
+                    State s = c.Get(body.Substring(0, sp).Trim());
                     s.length = float.Parse(body.Substring(sp + 1), CultureInfo.InvariantCulture);
                     s.next = next;
-                    if (!c.states.Contains(s))
-                    {
-                        c.states.Add(s);
-                    }
                 }
                 else if (line.StartsWith("enter "))
                 {
                     int w = line.IndexOf(" when ", StringComparison.Ordinal);
-                    string stateName = line.Substring(6, w - 6).Trim();
-                    State s = c.Find(stateName);
-                    if (s is null)
-                    {
-                        s = new State { name = stateName, length = 1f };
-                        c.states.Add(s);
-                    }
-                    s.when = new List<KeyValuePair<string, string>>();
+                    State s = c.Get(line.Substring(6, w - 6).Trim());
+                    s.when = new List<string[]>();
                     foreach (string cond in line.Substring(w + 6).Split((char[])null, StringSplitOptions.RemoveEmptyEntries))
                     {
-                        string[] kv = cond.Split('=');
-                        s.when.Add(new KeyValuePair<string, string>(kv[0], kv.Length > 1 ? kv[1] : "true"));
+                        s.when.Add(cond.Split('='));
                     }
                 }
             }
@@ -383,8 +295,8 @@ namespace UnityEngine
     {
         public RuntimeAnimatorController runtimeAnimatorController;
         public float speed = 1f;
-        [NonSerialized] readonly Dictionary<int, object> parameters = new Dictionary<int, object>();
-        [NonSerialized] readonly HashSet<int> triggers = new HashSet<int>();
+        [NonSerialized] readonly Dictionary<string, string> parameters = new Dictionary<string, string>();
+        [NonSerialized] readonly HashSet<string> triggers = new HashSet<string>();
         [NonSerialized] RuntimeAnimatorController.State current;
         [NonSerialized] float stateTime;
 
@@ -411,17 +323,10 @@ namespace UnityEngine
             }
         }
 
-        public void SetBool(string name, bool value) { parameters[StringToHash(name)] = value; }
-        public void SetBool(int id, bool value) { parameters[id] = value; }
-        public void SetInteger(string name, int value) { parameters[StringToHash(name)] = value; }
-        public void SetInteger(int id, int value) { parameters[id] = value; }
-        public void SetFloat(string name, float value) { parameters[StringToHash(name)] = value; }
-        public void SetFloat(int id, float value) { parameters[id] = value; }
-        public void SetTrigger(string name) { triggers.Add(StringToHash(name)); }
-        public void ResetTrigger(string name) { triggers.Remove(StringToHash(name)); }
-        public bool GetBool(string name) { return parameters.TryGetValue(StringToHash(name), out object v) && v is bool b && b; }
-        public int GetInteger(string name) { return parameters.TryGetValue(StringToHash(name), out object v) && v is int i ? i : 0; }
-        public float GetFloat(string name) { return parameters.TryGetValue(StringToHash(name), out object v) && v is float f ? f : 0f; }
+        public void SetBool(string name, bool value) { parameters[name] = value ? "true" : "false"; }
+        public void SetInteger(string name, int value) { parameters[name] = value.ToString(CultureInfo.InvariantCulture); }
+        public void SetFloat(string name, float value) { parameters[name] = value.ToString(CultureInfo.InvariantCulture); }
+        public void SetTrigger(string name) { parameters[name] = "true"; triggers.Add(name); }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
@@ -430,8 +335,7 @@ namespace UnityEngine
             {
                 return new AnimatorStateInfo();
             }
-            string full = "Base Layer." + s.name;
-            return new AnimatorStateInfo { hash = StringToHash(full), fullName = full, norm = s.length > 0f ? stateTime / s.length : 0f, len = s.length };
+            return new AnimatorStateInfo { hash = StringToHash("Base Layer." + s.name), norm = s.length > 0f ? stateTime / s.length : 0f, len = s.length };
         }
 
         public bool IsInTransition(int layerIndex)
@@ -439,38 +343,26 @@ namespace UnityEngine
             return false;
         }
 
-        public void Play(string stateName, int layer = -1, float normalizedTime = 0f)
+        public void Play(string stateName)
         {
             RuntimeAnimatorController.State s = runtimeAnimatorController is null ? null : runtimeAnimatorController.Find(stateName);
             if (s != null)
             {
-                Enter(s);
-                stateTime = normalizedTime * s.length;
+                current = s;
+                stateTime = 0f;
             }
-        }
-
-        void Enter(RuntimeAnimatorController.State s)
-        {
-            current = s;
-            stateTime = 0f;
         }
 
         bool Matches(RuntimeAnimatorController.State s)
         {
-            foreach (KeyValuePair<string, string> cond in s.when)
+            foreach (string[] cond in s.when)
             {
-                int id = StringToHash(cond.Key);
-                object v;
-                if (triggers.Contains(id))
+                string want = cond.Length > 1 ? cond[1] : "true";
+                if (!parameters.TryGetValue(cond[0], out string have))
                 {
-                    v = true;
+                    have = want == "true" || want == "false" ? "false" : "0";
                 }
-                else if (!parameters.TryGetValue(id, out v))
-                {
-                    v = cond.Value == "true" || cond.Value == "false" ? (object)false : 0;
-                }
-                string have = v is bool b ? (b ? "true" : "false") : Convert.ToString(v, CultureInfo.InvariantCulture);
-                if (have != cond.Value)
+                if (have != want)
                 {
                     return false;
                 }
@@ -485,26 +377,26 @@ namespace UnityEngine
             {
                 return;
             }
-            foreach (RuntimeAnimatorController.State candidate in runtimeAnimatorController.states)
+            RuntimeAnimatorController.State enter = runtimeAnimatorController.states.Find(c => c.when != null && c != s && Matches(c));
+            if (enter is null)
             {
-                if (candidate.when != null && candidate != s && Matches(candidate))
+                stateTime += dt * speed;
+                enter = s.next != null && stateTime >= s.length ? runtimeAnimatorController.Find(s.next) : null;
+            }
+            else
+            {
+                foreach (string[] cond in enter.when)
                 {
-                    foreach (KeyValuePair<string, string> cond in candidate.when)
+                    if (triggers.Remove(cond[0]))
                     {
-                        triggers.Remove(StringToHash(cond.Key));
+                        parameters.Remove(cond[0]);
                     }
-                    Enter(candidate);
-                    return;
                 }
             }
-            stateTime += dt * speed;
-            if (s.next != null && stateTime >= s.length)
+            if (enter != null)
             {
-                RuntimeAnimatorController.State next = runtimeAnimatorController.Find(s.next);
-                if (next != null)
-                {
-                    Enter(next);
-                }
+                current = enter;
+                stateTime = 0f;
             }
         }
 

@@ -9,15 +9,10 @@ namespace UnityEngine
     public enum RuntimePlatform
     {
         OSXEditor = 0,
-        OSXPlayer = 1,
-        WindowsPlayer = 2,
         OSXWebPlayer = 3,
-        OSXDashboardPlayer = 4,
         WindowsWebPlayer = 5,
         WindowsEditor = 7,
-        IPhonePlayer = 8,
-        Android = 11,
-        LinuxPlayer = 13
+        Android = 11
     }
 
     public static class Application
@@ -28,15 +23,10 @@ namespace UnityEngine
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
         public static bool isEditor { get { return false; } }
         public static bool isPlaying { get { return true; } }
-        public static bool isMobilePlatform { get { return true; } }
         public static string loadedLevelName { get { return loadedName; } }
         public static int loadedLevel { get { return loadedIndex; } }
-        public static int levelCount { get { return BuildOrder().Count; } }
-        public static int targetFrameRate { get; set; } = 30;
-        public static bool runInBackground { get; set; }
         public static string dataPath { get { return AppContext.BaseDirectory.TrimEnd('/', '\\'); } }
         public static string streamingAssetsPath { get { return Path.Combine(dataPath, "StreamingAssets"); } }
-        public static string temporaryCachePath { get { return persistentDataPath; } }
 
         public static string persistentDataPath
         {
@@ -111,7 +101,7 @@ namespace UnityEngine
 
         public static void CaptureScreenshot(string filename)
         {
-            File.WriteAllBytes(Path.Combine(persistentDataPath, filename), Png.Encode(Screen.width, Screen.height, null));
+            File.WriteAllBytes(Path.Combine(persistentDataPath, filename), Png.Encode(Screen.width, Screen.height));
         }
 
         internal static void Reset()
@@ -208,12 +198,6 @@ namespace UnityEngine
             }
         }
 
-        public static void DeleteAll()
-        {
-            Prefs.Clear();
-            Save();
-        }
-
         internal static void Reset()
         {
             prefs = null;
@@ -222,26 +206,16 @@ namespace UnityEngine
 
     public static class Debug
     {
-        public static bool isDebugBuild { get { return true; } }
-
         public static void Log(object message) { Console.Error.WriteLine(message); }
-        public static void Log(object message, Object context) { Log(message); }
         public static void LogWarning(object message) { Console.Error.WriteLine("Warning: " + message); }
-        public static void LogWarning(object message, Object context) { LogWarning(message); }
         public static void LogError(object message) { Console.Error.WriteLine("Error: " + message); }
-        public static void LogError(object message, Object context) { LogError(message); }
         public static void LogException(Exception exception) { Console.Error.WriteLine("Exception: " + exception); }
-        public static void LogException(Exception exception, Object context) { LogException(exception); }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
     }
 
     public static class Screen
     {
         public static int width { get { return 1280; } }
         public static int height { get { return 800; } }
-        public static float dpi { get { return 160f; } }
-        public static int sleepTimeout { get; set; }
     }
 
     public enum TouchPhase
@@ -255,25 +229,15 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public int fingerId { get; set; }
-        public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
-        public float deltaTime { get; set; }
-        public int tapCount { get; set; }
-        public TouchPhase phase { get; set; }
+        public Vector2 deltaPosition { get; internal set; }
+        public TouchPhase phase { get; internal set; }
     }
 
     // No input device: the player program drives the game through NGUI's event calls instead.
     public static class Input
     {
         public static int touchCount { get { return 0; } }
-        public static Touch[] touches { get { return new Touch[0]; } }
-        public static bool multiTouchEnabled { get; set; }
         public static Vector3 mousePosition { get { return Vector3.zero; } }
-        public static bool anyKey { get { return false; } }
-        public static bool anyKeyDown { get { return false; } }
-        public static string inputString { get { return ""; } }
-        public static string compositionString { get { return ""; } }
 
         public static Touch GetTouch(int index)
         {
@@ -284,16 +248,9 @@ namespace UnityEngine
         public static bool GetMouseButtonDown(int button) { return false; }
         public static bool GetMouseButtonUp(int button) { return false; }
         public static float GetAxis(string axisName) { return 0f; }
-        public static float GetAxisRaw(string axisName) { return 0f; }
-        public static bool GetButton(string buttonName) { return false; }
-        public static bool GetButtonDown(string buttonName) { return false; }
-        public static bool GetButtonUp(string buttonName) { return false; }
         public static bool GetKey(KeyCode key) { return false; }
         public static bool GetKeyDown(KeyCode key) { return false; }
         public static bool GetKeyUp(KeyCode key) { return false; }
-        public static bool GetKey(string name) { return false; }
-        public static bool GetKeyDown(string name) { return false; }
-        public static bool GetKeyUp(string name) { return false; }
     }
 
     public enum FullScreenMovieControlMode
@@ -304,35 +261,12 @@ namespace UnityEngine
         Hidden
     }
 
-    public enum FullScreenMovieScalingMode
-    {
-        None,
-        AspectFit,
-        AspectFill,
-        Fill
-    }
-
     public static class Handheld
     {
-        public static bool PlayFullScreenMovie(string path, Color bgColor, FullScreenMovieControlMode controlMode, FullScreenMovieScalingMode scalingMode)
+        public static bool PlayFullScreenMovie(string path, Color bgColor, FullScreenMovieControlMode controlMode)
         {
             Console.WriteLine("PlayFullScreenMovie: " + path);
             return true;
-        }
-
-        public static bool PlayFullScreenMovie(string path, Color bgColor, FullScreenMovieControlMode controlMode)
-        {
-            return PlayFullScreenMovie(path, bgColor, controlMode, FullScreenMovieScalingMode.AspectFit);
-        }
-
-        public static bool PlayFullScreenMovie(string path, Color bgColor)
-        {
-            return PlayFullScreenMovie(path, bgColor, FullScreenMovieControlMode.Full, FullScreenMovieScalingMode.AspectFit);
-        }
-
-        public static bool PlayFullScreenMovie(string path)
-        {
-            return PlayFullScreenMovie(path, Color.black);
         }
     }
 
@@ -342,35 +276,22 @@ namespace UnityEngine
         ForceSoftware
     }
 
+    // No pointer is drawn.
     public static class Cursor
     {
-        // No pointer is drawn; the cursor image is only remembered.
-        internal static Texture2D texture;
-
         public static void SetCursor(Texture2D tex, Vector2 hotspot, CursorMode mode)
         {
-            texture = tex;
         }
     }
 
-    public struct LayerMask
+    public static class LayerMask
     {
         static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "", "Photo Only" };
 
-        public int value;
-
         public static int NameToLayer(string layerName)
         {
-            return Array.IndexOf(names, layerName) is int i && i >= 0 && layerName.Length > 0 ? i : -1;
+            return string.IsNullOrEmpty(layerName) ? -1 : Array.IndexOf(names, layerName);
         }
-
-        public static string LayerToName(int layer)
-        {
-            return layer >= 0 && layer < names.Length ? names[layer] : "";
-        }
-
-        public static implicit operator int(LayerMask m) { return m.value; }
-        public static implicit operator LayerMask(int v) { return new LayerMask { value = v }; }
     }
 
     // Android bridge: there is no Java VM; calls do nothing and report success.
@@ -395,13 +316,9 @@ namespace UnityEngine
         public static jvalue[] CreateJNIArgArray(object[] args) { return new jvalue[args.Length]; }
     }
 
-    public class AndroidJavaObject : IDisposable
+    public class AndroidJavaObject
     {
         public AndroidJavaObject(string className, params object[] args)
-        {
-        }
-
-        public void Dispose()
         {
         }
     }

@@ -12,19 +12,14 @@ namespace UnityEngine
         }
 
         public float length { get { return m_Length; } }
-        public int frequency { get { return 44100; } }
-        public int samples { get { return (int)(m_Length * 44100f); } }
-        public int channels { get { return 2; } }
     }
 
     public sealed class AudioSource : Behaviour
     {
         [SerializeField] AudioClip m_Clip;
         [SerializeField] float m_Volume = 1f;
-        [SerializeField] float m_Pitch = 1f;
         [SerializeField] bool m_Loop;
         [SerializeField] bool m_PlayOnAwake = true;
-        [SerializeField] bool m_Mute;
         [NonSerialized] bool playing;
         [NonSerialized] bool paused;
         [NonSerialized] float position;
@@ -32,10 +27,8 @@ namespace UnityEngine
 
         public AudioClip clip { get { return m_Clip; } set { m_Clip = value; } }
         public float volume { get { return m_Volume; } set { m_Volume = Mathf.Clamp01(value); } }
-        public float pitch { get { return m_Pitch; } set { m_Pitch = value; } }
         public bool loop { get { return m_Loop; } set { m_Loop = value; } }
         public bool playOnAwake { get { return m_PlayOnAwake; } set { m_PlayOnAwake = value; } }
-        public bool mute { get { return m_Mute; } set { m_Mute = value; } }
         public bool isPlaying { get { return (playing && !paused) || oneShotLeft > 0f; } }
 
         public float time
@@ -67,11 +60,6 @@ namespace UnityEngine
             paused = false;
         }
 
-        public void Play(ulong delay)
-        {
-            Play();
-        }
-
         public void Stop()
         {
             playing = false;
@@ -87,11 +75,6 @@ namespace UnityEngine
 
         public void PlayOneShot(AudioClip c)
         {
-            PlayOneShot(c, 1f);
-        }
-
-        public void PlayOneShot(AudioClip c, float volumeScale)
-        {
             if (!(c is null))
             {
                 oneShotLeft = Mathf.Max(oneShotLeft, c.length);
@@ -106,7 +89,7 @@ namespace UnityEngine
                 return;
             }
             float length = m_Clip is null ? 0f : m_Clip.length;
-            position += dt * m_Pitch;
+            position += dt;
             if (position >= length)
             {
                 if (m_Loop && length > 0f)
@@ -120,11 +103,5 @@ namespace UnityEngine
                 }
             }
         }
-    }
-
-    public sealed class AudioListener : Behaviour
-    {
-        public static float volume { get; set; } = 1f;
-        public static bool pause { get; set; }
     }
 }

@@ -35,7 +35,6 @@ namespace UnityEngine
             Frame,
             Time,
             EndOfFrame,
-            Fixed,
             Routine,
             Request
         }
@@ -45,13 +44,6 @@ namespace UnityEngine
             internal MonoBehaviour owner;
             internal string method;
             internal double time;
-            internal float repeat;
-        }
-
-        sealed class PendingDestroy
-        {
-            internal Object target;
-            internal double time;
         }
 
         internal static bool creatingAssets;
@@ -60,11 +52,12 @@ namespace UnityEngine
         static readonly List<Behaviour> startQueue = new List<Behaviour>();
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
         static readonly List<Invocation> invokes = new List<Invocation>();
-        static readonly List<PendingDestroy> destroys = new List<PendingDestroy>();
+        internal static readonly List<Object> destroys = new List<Object>();
         internal static readonly List<WWW> requests = new List<WWW>();
         internal static string pendingLevel;
         static int lastActivity;
         static bool inEndOfFrame;
+        static bool wasWaiting;
 
         public static bool QuitRequested
         {
@@ -105,6 +98,7 @@ namespace UnityEngine
             pendingLevel = null;
             lastActivity = 0;
             inEndOfFrame = false;
+            wasWaiting = false;
             creatingAssets = false;
             Time.Reset();
             Random.Reset();
@@ -124,7 +118,6 @@ namespace UnityEngine
             Time.Advance(Step);
             RunStarts();
             CallAll("FixedUpdate");
-            Resume(Wait.Fixed);
             CallAll("Update");
             FireInvokes();
             Resume(Wait.Frame);
@@ -149,6 +142,12 @@ namespace UnityEngine
                 LoadLevelNow(level);
                 ProcessDestroys();
             }
+            bool waiting = Waiting();
+            if (wasWaiting && !waiting)
+            {
+                Touch();
+            }
+            wasWaiting = waiting;
         }
 
         public static void RunFrames(int n)
@@ -168,6 +167,8 @@ namespace UnityEngine
         {
             int n = 0;
             float start = Time.realtimeSinceStartup;
+            // Input given between frames counts as activity, so polls get their frames to see it.
+            Touch();
             do
             {
                 Frame();
@@ -179,39 +180,38 @@ namespace UnityEngine
 
         public static bool IsIdle
         {
-            get
+            get { return !Waiting() && pendingLevel is null && startQueue.Count == 0 && Time.frameCount - lastActivity >= QuietFrames; }
+        }
+
+        // Something timed is pending; when that ends, polling coroutines get a few frames to notice.
+        static bool Waiting()
+        {
+            if (requests.Count > 0 || invokes.Count > 0 || destroys.Count > 0)
             {
-                if (requests.Count > 0 || pendingLevel != null || invokes.Count > 0 || destroys.Count > 0 || startQueue.Count > 0)
-                {
-                    return false;
-                }
-                if (Time.frameCount - lastActivity < QuietFrames)
-                {
-                    return false;
-                }
-                foreach (Coroutine c in coroutines)
-                {
-                    if (!c.done && (c.wait == Wait.Time || c.wait == Wait.Request))
-                    {
-                        return false;
-                    }
-                }
-                foreach (Behaviour b in behaviours)
-                {
-                    if (b.running && b.Busy)
-                    {
-                        return false;
-                    }
-                }
-                foreach (Func<bool> busy in BusyChecks)
-                {
-                    if (busy())
-                    {
-                        return false;
-                    }
-                }
                 return true;
             }
+            foreach (Coroutine c in coroutines)
+            {
+                if (!c.done && (c.wait == Wait.Time || c.wait == Wait.Request))
+                {
+                    return true;
+                }
+            }
+            foreach (Behaviour b in behaviours)
+            {
+                if (b.running && b.Busy)
+                {
+                    return true;
+                }
+            }
+            foreach (Func<bool> busy in BusyChecks)
+            {
+                if (busy())
+                {
+                    return true;
+                }
+            }
+            return false;
         }
 
         internal static void Register(GameObject go)
@@ -476,10 +476,6 @@ namespace UnityEngine
                 c.wait = Wait.EndOfFrame;
                 c.frame = inEndOfFrame ? Time.frameCount + 1 : Time.frameCount;
             }
-            else if (y is WaitForFixedUpdate)
-            {
-                c.wait = Wait.Fixed;
-            }
             else if (y is WWW w)
             {
                 c.wait = Wait.Request;
@@ -533,9 +529,6 @@ namespace UnityEngine
                     case Wait.EndOfFrame:
                         ready = phase == Wait.EndOfFrame && Time.frameCount >= c.frame;
                         break;
-                    case Wait.Fixed:
-                        ready = phase == Wait.Fixed && Time.frameCount > c.frame;
-                        break;
                     default:
                         ready = false;
                         break;
@@ -558,19 +551,14 @@ namespace UnityEngine
             }
         }
 
-        internal static void AddInvoke(MonoBehaviour owner, string method, float delay, float repeat)
+        internal static void AddInvoke(MonoBehaviour owner, string method, float delay)
         {
-            invokes.Add(new Invocation { owner = owner, method = method, time = Time.now + delay, repeat = repeat });
+            invokes.Add(new Invocation { owner = owner, method = method, time = Time.now + delay });
         }
 
         internal static void CancelInvokes(MonoBehaviour owner, string method)
         {
             invokes.RemoveAll(i => ReferenceEquals(i.owner, owner) && (method is null || i.method == method));
-        }
-
-        internal static bool IsInvoking(MonoBehaviour owner, string method)
-        {
-            return invokes.Exists(i => ReferenceEquals(i.owner, owner) && (method is null || i.method == method));
         }
 
         static void FireInvokes()
@@ -586,14 +574,7 @@ namespace UnityEngine
                 {
                     continue;
                 }
-                if (i.repeat > 0f)
-                {
-                    i.time += i.repeat;
-                }
-                else
-                {
-                    invokes.Remove(i);
-                }
+                invokes.Remove(i);
                 Touch();
                 if (!Messages.Call(i.owner, i.method, null, false))
                 {
@@ -602,24 +583,15 @@ namespace UnityEngine
             }
         }
 
-        internal static void QueueDestroy(Object target, float delay)
-        {
-            destroys.Add(new PendingDestroy { target = target, time = delay > 0f ? Time.now + delay : -1.0 });
-        }
-
         static void ProcessDestroys()
         {
-            while (true)
+            while (destroys.Count > 0)
             {
-                List<PendingDestroy> due = destroys.FindAll(d => d.time <= Time.now + 1e-6);
-                if (due.Count == 0)
+                Object[] due = destroys.ToArray();
+                destroys.Clear();
+                foreach (Object o in due)
                 {
-                    return;
-                }
-                destroys.RemoveAll(d => due.Contains(d));
-                foreach (PendingDestroy d in due)
-                {
-                    DestroyNow(d.target);
+                    DestroyNow(o);
                 }
             }
         }
@@ -739,9 +711,8 @@ namespace UnityEngine
                     DestroyGameObject(go);
                 }
             }
-            destroys.RemoveAll(d => !Object.Alive(d.target));
+            destroys.RemoveAll(o => !Object.Alive(o));
             Application.SetLoaded(level);
-            Time.LevelLoaded();
             Touch();
             foreach (GameObject root in PrefabText.LoadScene(file))
             {
@@ -754,19 +725,13 @@ namespace UnityEngine
     {
         internal static double now;
         static double real;
-        static double levelStart;
         static int frames;
         static float delta = EngineLoop.Step;
 
         public static float timeScale { get; set; } = 1f;
         public static float time { get { return (float)now; } }
         public static float deltaTime { get { return delta; } }
-        public static float smoothDeltaTime { get { return delta; } }
-        public static float unscaledDeltaTime { get { return EngineLoop.Step; } }
-        public static float fixedDeltaTime { get; set; } = EngineLoop.Step;
         public static float realtimeSinceStartup { get { return (float)real; } }
-        public static float unscaledTime { get { return (float)real; } }
-        public static float timeSinceLevelLoad { get { return (float)(now - levelStart); } }
         public static int frameCount { get { return frames; } }
 
         internal static void Advance(float step)
@@ -777,16 +742,10 @@ namespace UnityEngine
             real += step;
         }
 
-        internal static void LevelLoaded()
-        {
-            levelStart = now;
-        }
-
         internal static void Reset()
         {
             now = 0;
             real = 0;
-            levelStart = 0;
             frames = 0;
             timeScale = 1f;
             delta = EngineLoop.Step;

@@ -30,18 +30,9 @@ namespace UnityEngine
             }
         }
 
-        public GameObject(string name, params Type[] types) : this(name)
-        {
-            foreach (Type t in types)
-            {
-                AddComponent(t);
-            }
-        }
-
         public Transform transform { get { return tr; } }
         public GameObject gameObject { get { return this; } }
         public int layer { get; set; }
-        public bool isStatic { get; set; }
 
         public string tag
         {
@@ -59,13 +50,6 @@ namespace UnityEngine
         public bool activeInHierarchy
         {
             get { return selfActive && (tr.parentT is null || tr.parentT.go.activeInHierarchy); }
-        }
-
-        // Unity 3 style flag, still used by older plug-ins.
-        public bool active
-        {
-            get { return activeInHierarchy; }
-            set { SetActive(value); }
         }
 
         internal bool Live { get { return !isAsset && !destroyed && activeInHierarchy; } }
@@ -87,15 +71,6 @@ namespace UnityEngine
             {
                 EngineLoop.Deactivate(this);
             }
-        }
-
-        public void SetActiveRecursively(bool value)
-        {
-            foreach (Transform c in tr.children.ToArray())
-            {
-                c.go.SetActiveRecursively(value);
-            }
-            SetActive(value);
         }
 
         public Component AddComponent(Type type)
@@ -123,18 +98,6 @@ namespace UnityEngine
         public T GetComponent<T>() where T : Component
         {
             return (T)GetComponent(typeof(T));
-        }
-
-        public Component GetComponent(string type)
-        {
-            foreach (Component c in components)
-            {
-                if (c.GetType().Name == type || c.GetType().FullName == type)
-                {
-                    return c;
-                }
-            }
-            return null;
         }
 
         public Component[] GetComponents(Type type)
@@ -209,24 +172,6 @@ namespace UnityEngine
             return (T)GetComponentInParent(typeof(T));
         }
 
-        public Component[] GetComponentsInParent(Type type, bool includeInactive = false)
-        {
-            List<Component> found = new List<Component>();
-            for (Transform t = tr; !(t is null); t = t.parentT)
-            {
-                if (includeInactive || t.go.activeInHierarchy)
-                {
-                    found.AddRange(t.go.GetComponents(type));
-                }
-            }
-            return found.ToArray();
-        }
-
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) where T : Component
-        {
-            return Array.ConvertAll(GetComponentsInParent(typeof(T), includeInactive), c => (T)c);
-        }
-
         public void SendMessage(string methodName)
         {
             Messages.Send(this, methodName, null, false, SendMessageOptions.RequireReceiver);
@@ -247,22 +192,7 @@ namespace UnityEngine
             Messages.Send(this, methodName, null, false, options);
         }
 
-        public void BroadcastMessage(string methodName)
-        {
-            BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        }
-
-        public void BroadcastMessage(string methodName, object value)
-        {
-            BroadcastMessage(methodName, value, SendMessageOptions.RequireReceiver);
-        }
-
-        public void BroadcastMessage(string methodName, SendMessageOptions options)
-        {
-            BroadcastMessage(methodName, null, options);
-        }
-
-        public void BroadcastMessage(string methodName, object value, SendMessageOptions options)
+        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
         {
             bool any = false;
             foreach (Component c in GetComponentsInChildren(typeof(MonoBehaviour)))
@@ -285,18 +215,11 @@ namespace UnityEngine
             Messages.Complain(any, methodName, options);
         }
 
-        public void SendMessageUpwards(string methodName, SendMessageOptions options)
-        {
-            SendMessageUpwards(methodName, null, options);
-        }
-
         public Renderer renderer { get { return GetComponent<Renderer>(); } }
         public Collider collider { get { return GetComponent<Collider>(); } }
         public Camera camera { get { return GetComponent<Camera>(); } }
         public Animation animation { get { return GetComponent<Animation>(); } }
         public AudioSource audio { get { return GetComponent<AudioSource>(); } }
-        public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
-        public Light light { get { return GetComponent<Light>(); } }
 
         // Names ("Panel"), relative paths ("a/b") and absolute paths ("/Root/a/b"); active objects only.
         public static GameObject Find(string name)
@@ -331,11 +254,6 @@ namespace UnityEngine
         {
             GameObject[] all = FindGameObjectsWithTag(tag);
             return all.Length > 0 ? all[0] : null;
-        }
-
-        public static GameObject FindGameObjectWithTag(string tag)
-        {
-            return FindWithTag(tag);
         }
 
         public static GameObject[] FindGameObjectsWithTag(string tag)

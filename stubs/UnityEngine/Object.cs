@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine.Object: names, ids, Unity's null for destroyed objects, Instantiate, Destroy.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -25,8 +24,6 @@ namespace UnityEngine
             o.name = name + "(Clone)";
             return o;
         }
-
-        public HideFlags hideFlags { get; set; }
 
         public int GetInstanceID()
         {
@@ -88,21 +85,12 @@ namespace UnityEngine
             return Cloner.Instantiate(original, position, rotation);
         }
 
-        public static T Instantiate<T>(T original) where T : Object
-        {
-            return (T)Cloner.Instantiate(original, null, null);
-        }
-
+        // At the end of the frame.
         public static void Destroy(Object obj)
-        {
-            Destroy(obj, 0f);
-        }
-
-        public static void Destroy(Object obj, float t)
         {
             if (Alive(obj))
             {
-                EngineLoop.QueueDestroy(obj, t);
+                EngineLoop.destroys.Add(obj);
             }
         }
 
@@ -112,11 +100,6 @@ namespace UnityEngine
             {
                 EngineLoop.DestroyNow(obj);
             }
-        }
-
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
-        {
-            DestroyImmediate(obj);
         }
 
         public static void DontDestroyOnLoad(Object target)
@@ -132,58 +115,21 @@ namespace UnityEngine
             }
         }
 
+        // The first object of that type on an active scene object.
         public static Object FindObjectOfType(Type type)
         {
-            Object[] all = FindObjectsOfType(type);
-            return all.Length > 0 ? all[0] : null;
-        }
-
-        public static Object[] FindObjectsOfType(Type type)
-        {
-            List<Object> found = new List<Object>();
             foreach (GameObject go in EngineLoop.SceneObjects())
             {
-                if (!go.activeInHierarchy)
+                if (go.activeInHierarchy)
                 {
-                    continue;
-                }
-                if (type.IsAssignableFrom(typeof(GameObject)))
-                {
-                    found.Add(go);
-                }
-                foreach (Component c in go.components)
-                {
-                    if (type.IsInstanceOfType(c))
+                    Component c = go.GetComponent(type);
+                    if (!(c is null))
                     {
-                        found.Add(c);
+                        return c;
                     }
                 }
             }
-            return found.ToArray();
+            return null;
         }
-
-        public static T FindObjectOfType<T>() where T : Object
-        {
-            return (T)FindObjectOfType(typeof(T));
-        }
-
-        public static T[] FindObjectsOfType<T>() where T : Object
-        {
-            return Array.ConvertAll(FindObjectsOfType(typeof(T)), o => (T)o);
-        }
-    }
-
-    [Flags]
-    public enum HideFlags
-    {
-        None = 0,
-        HideInHierarchy = 1,
-        HideInInspector = 2,
-        DontSaveInEditor = 4,
-        NotEditable = 8,
-        DontSaveInBuild = 16,
-        DontUnloadUnusedAsset = 32,
-        DontSave = 52,
-        HideAndDontSave = 61
     }
 }

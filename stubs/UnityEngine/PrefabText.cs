@@ -29,6 +29,7 @@ namespace UnityEngine
             internal readonly List<GameObject> roots = new List<GameObject>();
             internal readonly Dictionary<string, GameObject> byPath = new Dictionary<string, GameObject>();
             internal readonly List<GameObject> created = new List<GameObject>();
+            internal readonly HashSet<(object, string)> written = new HashSet<(object, string)>();
         }
 
         internal static GameObject LoadPrefab(string file, string name, Action<GameObject> onRoot)
@@ -111,7 +112,7 @@ namespace UnityEngine
                 }
                 foreach (GameObject go in doc.created.ToArray())
                 {
-                    Fill(go, 0);
+                    Fill(doc, go, 0);
                 }
             }
             finally
@@ -187,7 +188,9 @@ namespace UnityEngine
                 }
                 if (!(best is null))
                 {
-                    SetPath(doc, best, rest.Substring(bestLength + 1).Split('.'), 0, value);
+                    string[] parts = rest.Substring(bestLength + 1).Split('.');
+                    doc.written.Add((best, parts[0]));
+                    SetPath(doc, best, parts, 0, value);
                     return;
                 }
             }
@@ -292,7 +295,6 @@ namespace UnityEngine
                 if (t == typeof(Vector3)) return new Vector3(Get(0, 0f), Get(1, 0f), Get(2, 0f));
                 if (t == typeof(Vector4)) return new Vector4(Get(0, 0f), Get(1, 0f), Get(2, 0f), Get(3, 0f));
                 if (t == typeof(Color)) return new Color(Get(0, 0f), Get(1, 0f), Get(2, 0f), Get(3, 1f));
-                if (t == typeof(Color32)) return new Color32((byte)Get(0, 0f), (byte)Get(1, 0f), (byte)Get(2, 0f), (byte)Get(3, 255f));
                 if (t == typeof(Rect)) return new Rect(Get(0, 0f), Get(1, 0f), Get(2, 0f), Get(3, 0f));
                 if (t == typeof(Quaternion)) return Quaternion.Euler(Get(0, 0f), Get(1, 0f), Get(2, 0f));
             }
@@ -393,8 +395,8 @@ namespace UnityEngine
             return items;
         }
 
-        // Blank placeholders for serialized reference fields still null.
-        static void Fill(GameObject go, int depth)
+        // Blank placeholders for serialized reference fields still null and not written in the file.
+        static void Fill(Doc doc, GameObject go, int depth)
         {
             foreach (Component c in go.components.ToArray())
             {
@@ -405,9 +407,9 @@ namespace UnityEngine
                 foreach (FieldInfo f in Cloner.SerializedFields(c.GetType()))
                 {
                     Type ft = f.FieldType;
-                    if (typeof(Object).IsAssignableFrom(ft) && ft != typeof(Object) && f.GetValue(c) is null)
+                    if (typeof(Object).IsAssignableFrom(ft) && ft != typeof(Object) && f.GetValue(c) is null && !doc.written.Contains((c, f.Name)))
                     {
-                        object v = Placeholder(ft, f.Name, go, depth);
+                        object v = Placeholder(doc, ft, f.Name, go, depth);
                         if (!(v is null))
                         {
                             f.SetValue(c, v);
@@ -417,7 +419,7 @@ namespace UnityEngine
             }
         }
 
-        static object Placeholder(Type ft, string name, GameObject owner, int depth)
+        static object Placeholder(Doc doc, Type ft, string name, GameObject owner, int depth)
         {
             if (ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft))
             {
@@ -434,7 +436,7 @@ namespace UnityEngine
                 child.tr.parentT = owner.tr;
                 owner.tr.children.Add(child.tr);
                 object result = ct == typeof(GameObject) ? child : ct == typeof(Transform) || ct == typeof(Component) ? child.tr : (object)child.AddComponent(ct);
-                Fill(child, depth + 1);
+                Fill(doc, child, depth + 1);
                 return result;
             }
             Type at = ft == typeof(Texture) ? typeof(Texture2D) : ft;
@@ -477,6 +479,7 @@ namespace UnityEngine
             return found;
         }
 
+        // Loads the program's own assemblies (beside it), since a scene may name types no code has touched yet.
         static void LoadReferences()
         {
             if (referencesLoaded)
@@ -484,22 +487,14 @@ namespace UnityEngine
                 return;
             }
             referencesLoaded = true;
-            Queue<Assembly> queue = new Queue<Assembly>(AppDomain.CurrentDomain.GetAssemblies());
-            HashSet<string> seen = new HashSet<string>();
-            while (queue.Count > 0)
+            foreach (string dll in Directory.GetFiles(AppContext.BaseDirectory, "*.dll"))
             {
-                foreach (AssemblyName n in queue.Dequeue().GetReferencedAssemblies())
+                try
                 {
-                    if (seen.Add(n.FullName))
-                    {
-                        try
-                        {
-                            queue.Enqueue(Assembly.Load(n));
-                        }
-                        catch (Exception)
-                        {
-                        }
-                    }
+                    Assembly.Load(AssemblyName.GetAssemblyName(dll));
+                }
+                catch (Exception)
+                {
                 }
             }
         }

@@ -5,12 +5,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum Space
-    {
-        World,
-        Self
-    }
-
     public class Transform : Component, IEnumerable
     {
         [NonSerialized] internal Transform parentT;
@@ -23,24 +17,22 @@ namespace UnityEngine
         {
         }
 
-        public bool hasChanged { get; set; }
-
         public Vector3 localPosition
         {
             get { return lp; }
-            set { lp = value; hasChanged = true; }
+            set { lp = value; }
         }
 
         public Quaternion localRotation
         {
             get { return lr; }
-            set { lr = value; hasChanged = true; }
+            set { lr = value; }
         }
 
         public Vector3 localScale
         {
             get { return ls; }
-            set { ls = value; hasChanged = true; }
+            set { ls = value; }
         }
 
         public Vector3 localEulerAngles
@@ -67,27 +59,19 @@ namespace UnityEngine
             set { rotation = Quaternion.Euler(value); }
         }
 
-        public Vector3 lossyScale
+
+        internal Vector3 lossyScale
         {
             get { return parentT is null ? ls : Vector3.Scale(parentT.lossyScale, ls); }
         }
 
-        public Vector3 forward
-        {
-            get { return rotation * Vector3.forward; }
-            set { rotation = Quaternion.LookRotation(value); }
-        }
-
-        public Vector3 right { get { return rotation * Vector3.right; } }
-        public Vector3 up { get { return rotation * Vector3.up; } }
-
-        public Vector3 TransformPoint(Vector3 p)
+        internal Vector3 TransformPoint(Vector3 p)
         {
             Vector3 local = lp + lr * Vector3.Scale(ls, p);
             return parentT is null ? local : parentT.TransformPoint(local);
         }
 
-        public Vector3 InverseTransformPoint(Vector3 p)
+        internal Vector3 InverseTransformPoint(Vector3 p)
         {
             if (!(parentT is null))
             {
@@ -95,9 +79,6 @@ namespace UnityEngine
             }
             return Vector3.Scale(Inv(ls), Quaternion.Inverse(lr) * (p - lp));
         }
-
-        public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-        public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
 
         static Vector3 Inv(Vector3 s)
         {
@@ -177,31 +158,6 @@ namespace UnityEngine
             return children[index];
         }
 
-        public int GetSiblingIndex()
-        {
-            return parentT is null ? 0 : parentT.children.IndexOf(this);
-        }
-
-        public bool IsChildOf(Transform p)
-        {
-            for (Transform t = this; !(t is null); t = t.parentT)
-            {
-                if (ReferenceEquals(t, p))
-                {
-                    return true;
-                }
-            }
-            return false;
-        }
-
-        public void DetachChildren()
-        {
-            foreach (Transform c in children.ToArray())
-            {
-                c.parent = null;
-            }
-        }
-
         public Transform Find(string name)
         {
             Transform t = this;
@@ -226,59 +182,6 @@ namespace UnityEngine
             return children.ToArray().GetEnumerator();
         }
 
-        public void Translate(Vector3 d)
-        {
-            Translate(d, Space.Self);
-        }
-
-        public void Translate(Vector3 d, Space space)
-        {
-            position += space == Space.Self ? TransformDirection(d) : d;
-        }
-
-        public void Translate(float x, float y, float z)
-        {
-            Translate(new Vector3(x, y, z));
-        }
-
-        public void Rotate(Vector3 euler, Space space = Space.Self)
-        {
-            Quaternion q = Quaternion.Euler(euler);
-            if (space == Space.Self)
-            {
-                localRotation = lr * q;
-            }
-            else
-            {
-                rotation = q * rotation;
-            }
-        }
-
-        public void Rotate(float x, float y, float z)
-        {
-            Rotate(new Vector3(x, y, z));
-        }
-
-        public void Rotate(Vector3 axis, float angle, Space space = Space.Self)
-        {
-            Quaternion q = Quaternion.AngleAxis(angle, axis);
-            if (space == Space.Self)
-            {
-                localRotation = lr * q;
-            }
-            else
-            {
-                rotation = q * rotation;
-            }
-        }
-
-        public void RotateAround(Vector3 point, Vector3 axis, float angle)
-        {
-            Quaternion q = Quaternion.AngleAxis(angle, axis);
-            position = point + q * (position - point);
-            rotation = q * rotation;
-        }
-
         // The obsolete Unity 4 form: rotates about the object's own position around a world axis.
         public void RotateAround(Vector3 axis, float angle)
         {
@@ -297,16 +200,6 @@ namespace UnityEngine
         public void LookAt(Vector3 target)
         {
             LookAt(target, Vector3.up);
-        }
-
-        public void LookAt(Transform target)
-        {
-            LookAt(target.position, Vector3.up);
-        }
-
-        public void LookAt(Transform target, Vector3 worldUp)
-        {
-            LookAt(target.position, worldUp);
         }
     }
 }

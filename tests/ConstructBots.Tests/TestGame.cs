@@ -1,12 +1,15 @@
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using UnityEngine;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// Starts the game's managers the way SetupScript does, on the stand-in engine, with a fresh save folder.
+/// Starts the game on the stand-in engine with a fresh save folder, and points ServerURL.BaseURL at a port
+/// of this machine (a copy of Resources with that one line changed).
 /// </summary>
 public static class TestGame
 {
@@ -15,7 +18,64 @@ public static class TestGame
         string path = Path.Combine(Path.GetTempPath(), "cb-tests-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(path);
         Environment.SetEnvironmentVariable("CB_DATA_PATH", path);
+        Environment.SetEnvironmentVariable("CB_OFFLINE", null);
+        Environment.SetEnvironmentVariable("CB_LOCALE", null);
         return path;
+    }
+
+    public static int FreePort()
+    {
+        TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        return port;
+    }
+
+    /// <summary>Resources as shipped, but with the server at the given port (nothing listens there unless a test starts it).</summary>
+    public static void UseServerPort(int port)
+    {
+        string shipped = Path.Combine(AppContext.BaseDirectory, "Resources");
+        string copy = Path.Combine(Path.GetTempPath(), "cb-tests-resources-" + port);
+        if (!Directory.Exists(copy))
+        {
+            foreach (string file in Directory.GetFiles(shipped, "*", SearchOption.AllDirectories))
+            {
+                string target = Path.Combine(copy, Path.GetRelativePath(shipped, file));
+                Directory.CreateDirectory(Path.GetDirectoryName(target));
+                File.Copy(file, target);
+            }
+            string strings = Path.Combine(copy, "strings_en_US.txt");
+            File.WriteAllText(strings, File.ReadAllText(strings).Replace("http://localhost:8765/", "http://localhost:" + port + "/"));
+        }
+        EngineLoop.ResourcesPath = copy;
+    }
+
+    /// <summary>Boots from build index 0 as the player does and plays on to the main menu.</summary>
+    public static string BootToMenu()
+    {
+        EngineLoop.Reset();
+        Player.Start();
+        Player.Run("wait 1");
+        Assert.Equal("MainMenu_Page", Application.loadedLevelName);
+        return Player.Show();
+    }
+
+    /// <summary>What the game prints to standard output (the stand-ins' movie player, browser...) while it runs.</summary>
+    public static string Output(Action run)
+    {
+        StringWriter output = new StringWriter();
+        TextWriter console = Console.Out;
+        Console.SetOut(output);
+        try
+        {
+            run();
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+        return output.ToString();
     }
 
     /// <summary>A new start of the data layer on the current save folder: AssetManager and DataManager.</summary>
