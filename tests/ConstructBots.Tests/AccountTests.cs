@@ -142,6 +142,15 @@ public class AccountTests : IDisposable
     }
 
     [Fact]
+    public void SponsorBannerComesFromTheServerAndItsPictureOpensTheLink()
+    {
+        TestGame.BootToMenu();
+        Assert.NotNull(GameObject.Find("AdSpaceButton/Picture").GetComponent<UITexture>().mainTexture);
+        string output = TestGame.Output(() => Play("tap AdSpaceButton;tap Ad/Picture"));
+        Assert.Contains("OpenURL: " + _server.BaseUrl + "ads/link", output);
+    }
+
+    [Fact]
     public void OfflineLoginEndsInTheOfflineError()
     {
         Environment.SetEnvironmentVariable("CB_OFFLINE", "1");
