@@ -128,11 +128,6 @@ public class UIImageButton : MonoBehaviour
         }
     }
 
-    void OnHover(bool isOver)
-    {
-        if (isEnabled && target != null) target.spriteName = isOver ? hoverSprite : normalSprite;
-    }
-
     void OnPress(bool isPressed)
     {
         if (isPressed)
@@ -219,14 +214,9 @@ public class UICheckbox : MonoBehaviour
 
 public class UISlider : MonoBehaviour
 {
-    public enum Direction { Horizontal, Vertical }
-
     public delegate void OnValueChange(float val);
 
-    public static UISlider current;
-
     public Transform foreground;
-    public Direction direction = Direction.Horizontal;
     public int numberOfSteps;
     [System.NonSerialized] public OnValueChange onValueChange;
     [SerializeField] float rawValue = 1f;
@@ -267,17 +257,14 @@ public class UISlider : MonoBehaviour
         float after = sliderValue;
         if (before == after) return;
         UpdateForeground();
-        current = this;
         if (onValueChange != null) onValueChange(after);
-        current = null;
     }
 
     void UpdateForeground()
     {
         if (foreground == null) return;
         Vector3 s = mSize;
-        if (direction == Direction.Horizontal) s.x *= sliderValue;
-        else s.y *= sliderValue;
+        s.x *= sliderValue;
         foreground.localScale = s;
     }
 }
@@ -286,7 +273,6 @@ public class UISlider : MonoBehaviour
 public class UIInput : MonoBehaviour
 {
     public UILabel label;
-    public int maxChars;
     string mText = "";
     string mDefaultText = "";
     bool mDoInit = true;
@@ -321,16 +307,6 @@ public class UIInput : MonoBehaviour
         }
     }
 
-    public bool selected
-    {
-        get { return UICamera.selectedObject == gameObject; }
-        set
-        {
-            if (value) UICamera.selectedObject = gameObject;
-            else if (UICamera.selectedObject == gameObject) UICamera.selectedObject = null;
-        }
-    }
-
     void Init()
     {
         mDoInit = false;
@@ -348,8 +324,6 @@ public class UIPopupList : MonoBehaviour
 {
     public delegate void OnSelectionChange(string item);
 
-    public static UIPopupList current;
-
     public List<string> items = new List<string>();
     public UILabel textLabel;
     public GameObject eventReceiver;
@@ -366,13 +340,11 @@ public class UIPopupList : MonoBehaviour
             if (mSelectedItem == value) return;
             mSelectedItem = value;
             if (textLabel != null) textLabel.text = value;
-            current = this;
             if (eventReceiver != null && !string.IsNullOrEmpty(functionName))
             {
                 eventReceiver.SendMessage(functionName, mSelectedItem, SendMessageOptions.DontRequireReceiver);
             }
             if (onSelectionChange != null) onSelectionChange(mSelectedItem);
-            current = null;
         }
     }
 

@@ -4,15 +4,13 @@ using UnityEngine;
 [RequireComponent(typeof(UIPanel))]
 public class UIDraggablePanel : MonoBehaviour
 {
-    public enum DragEffect { None, Momentum, MomentumAndSpring }
+    public enum DragEffect { Momentum, MomentumAndSpring }
 
     public delegate void OnDragFinished();
 
     public bool restrictWithinPanel = true;
     public DragEffect dragEffect = DragEffect.MomentumAndSpring;
     public Vector3 scale = Vector3.one;
-    public float momentumAmount = 35f;
-    public Vector2 relativePositionOnReset = Vector2.zero;
     [System.NonSerialized] public OnDragFinished onDragFinished;
     Vector3 mMomentum = Vector3.zero;
     UIPanel mPanel;
@@ -108,31 +106,10 @@ public class UIDraggablePanel : MonoBehaviour
         if (scale.y != 0f) move.y = cr.y - Mathf.Lerp(top, bottom, y);
         MoveRelative(move);
     }
-
-    public void ResetPosition()
-    {
-        SetDragAmount(relativePositionOnReset.x, relativePositionOnReset.y, false);
-    }
 }
 
 public class UIDragPanelContents : MonoBehaviour
 {
-    UIDraggablePanel mPanel;
-
-    public UIDraggablePanel draggablePanel
-    {
-        get
-        {
-            if (mPanel == null) mPanel = NGUITools.FindInParents<UIDraggablePanel>(gameObject);
-            return mPanel;
-        }
-        set { mPanel = value; }
-    }
-
-    void OnDrag(Vector2 delta)
-    {
-        if (enabled && draggablePanel != null) draggablePanel.Drag(delta);
-    }
 }
 
 // Springs the draggable panel above it so that the nearest active child of this object sits in the clip centre.
@@ -246,30 +223,4 @@ public class SpringPanel : MonoBehaviour
 
 public class UIScrollBar : MonoBehaviour
 {
-    public enum Direction { Horizontal, Vertical }
-
-    public delegate void OnScrollBarChange(UIScrollBar sb);
-
-    public Direction direction = Direction.Horizontal;
-    [System.NonSerialized] public OnScrollBarChange onChange;
-    [SerializeField] float mScroll;
-    [SerializeField] float mSize = 1f;
-
-    public float scrollValue
-    {
-        get { return mScroll; }
-        set
-        {
-            float val = Mathf.Clamp01(value);
-            if (mScroll != val)
-            {
-                mScroll = val;
-                if (onChange != null) onChange(this);
-            }
-        }
-    }
-
-    public float value { get { return scrollValue; } set { scrollValue = value; } }
-
-    public float barSize { get { return mSize; } set { mSize = Mathf.Clamp01(value); } }
 }

@@ -4,7 +4,7 @@ using UnityEngine;
 
 public static class UIDrawCall
 {
-    public enum Clipping { None, HardClip, AlphaClip, SoftClip }
+    public enum Clipping { None, SoftClip }
 }
 
 public class UIPanel : MonoBehaviour
@@ -12,7 +12,6 @@ public class UIPanel : MonoBehaviour
     [SerializeField] UIDrawCall.Clipping mClipping = UIDrawCall.Clipping.None;
     [SerializeField] Vector4 mClipRange = Vector4.zero;
     [SerializeField] Vector2 mClipSoftness = new Vector2(40f, 40f);
-    [SerializeField] float mAlpha = 1f;
 
     public UIDrawCall.Clipping clipping { get { return mClipping; } set { mClipping = value; } }
 
@@ -20,8 +19,6 @@ public class UIPanel : MonoBehaviour
     public Vector4 clipRange { get { return mClipRange; } set { mClipRange = value; } }
 
     public Vector2 clipSoftness { get { return mClipSoftness; } set { mClipSoftness = value; } }
-
-    public float alpha { get { return mAlpha; } set { mAlpha = Mathf.Clamp01(value); } }
 }
 
 public class UIAnchor : MonoBehaviour
@@ -116,10 +113,7 @@ public class UIGrid : MonoBehaviour
 
 public class UITable : MonoBehaviour
 {
-    public enum Direction { Down, Up }
-
     public int columns;
-    public Direction direction = Direction.Down;
     public Vector2 padding = Vector2.zero;
     public bool sorted;
     public bool hideInactive = true;
@@ -178,7 +172,7 @@ public class UITable : MonoBehaviour
                 int i = r * cols + c;
                 Vector3 pos = list[i].localPosition;
                 pos.x = x + padding.x - mins[i].x;
-                pos.y = direction == Direction.Down ? -(y + padding.y) - maxs[i].y : y + padding.y - mins[i].y;
+                pos.y = -(y + padding.y) - maxs[i].y;
                 list[i].localPosition = pos;
                 x += widths[c] + padding.x * 2f;
             }

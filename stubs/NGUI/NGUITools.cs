@@ -31,11 +31,6 @@ public static class NGUITools
         return false;
     }
 
-    public static bool GetActive(GameObject go)
-    {
-        return go != null && go.activeInHierarchy;
-    }
-
     // Activating also wakes the children when none of them is active (NGUI's Unity 3.5/4 compromise).
     public static void SetActive(GameObject go, bool state)
     {
@@ -62,11 +57,6 @@ public static class NGUITools
         }
     }
 
-    public static GameObject AddChild(GameObject parent)
-    {
-        return Attach(parent, new GameObject());
-    }
-
     public static GameObject AddChild(GameObject parent, GameObject prefab)
     {
         return Attach(parent, Object.Instantiate(prefab) as GameObject);
@@ -84,16 +74,6 @@ public static class NGUITools
             go.layer = parent.layer;
         }
         return go;
-    }
-
-    public static void Destroy(Object obj)
-    {
-        if (obj != null)
-        {
-            GameObject go = obj as GameObject;
-            if (go != null) go.transform.parent = null;
-            Object.Destroy(obj);
-        }
     }
 
     public static void DestroyImmediate(Object obj)

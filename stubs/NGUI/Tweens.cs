@@ -21,8 +21,6 @@ public abstract class UITweener : MonoBehaviour
     float mDirection = 1f;
     int mBegins;
 
-    public float tweenFactor { get { return mFactor; } }
-
     void Awake()
     {
         NGUITools.Track(this);
@@ -200,21 +198,6 @@ public class UISpriteAnimation : MonoBehaviour
     List<string> mSpriteNames = new List<string>();
 
     public int frames { get { return Mathf.Max(1, mSpriteNames.Count); } }
-
-    public int framesPerSecond { get { return mFPS; } set { mFPS = value; } }
-
-    public string namePrefix
-    {
-        get { return mPrefix; }
-        set
-        {
-            if (mPrefix != value)
-            {
-                mPrefix = value;
-                RebuildSpriteList();
-            }
-        }
-    }
 
     public bool loop { get { return mLoop; } set { mLoop = value; } }
 

@@ -4,11 +4,11 @@ using UnityEngine;
 
 public class UIWidget : MonoBehaviour
 {
-    public enum Pivot { TopLeft, Top, TopRight, Left, Center, Right, BottomLeft, Bottom, BottomRight }
+    // Numbered as NGUI's 3x3 grid (NGUIMath reads the number).
+    public enum Pivot { Center = 4 }
 
     [SerializeField] Color mColor = Color.white;
     [SerializeField] Pivot mPivot = Pivot.Center;
-    [SerializeField] int mDepth;
 
     public Color color { get { return mColor; } set { mColor = value; } }
 
@@ -19,8 +19,6 @@ public class UIWidget : MonoBehaviour
     }
 
     public Pivot pivot { get { return mPivot; } set { mPivot = value; } }
-
-    public int depth { get { return mDepth; } set { mDepth = value; } }
 
     // Size before the transform's scale (NGUI 2.x sizes widgets through localScale).
     public virtual Vector2 relativeSize { get { return Vector2.one; } }
@@ -65,7 +63,7 @@ public class UILabel : UIWidget
 
 public class UISprite : UIWidget
 {
-    public enum Type { Simple, Sliced, Tiled, Filled }
+    public enum Type { Simple, Tiled }
 
     [SerializeField] string mSpriteName = "";
     [SerializeField] Type mType = Type.Simple;
@@ -80,17 +78,13 @@ public class UISprite : UIWidget
 
 public class UISlicedSprite : UISprite
 {
-    public override UISprite.Type type { get { return UISprite.Type.Sliced; } }
 }
 
 public class UITexture : UIWidget
 {
     [SerializeField] Texture mTexture;
-    [SerializeField] Material mMat;
 
     public Texture mainTexture { get { return mTexture; } set { mTexture = value; } }
-
-    public Material material { get { return mMat; } set { mMat = value; } }
 
     // Scales the widget to the texture's pixel size, as NGUI does.
     public override void MakePixelPerfect()

@@ -9,7 +9,6 @@ namespace UnityEngine
     public enum WrapMode
     {
         Default = 0,
-        Once = 1,
         Loop = 2,
         PingPong = 4,
         ClampForever = 8
@@ -112,12 +111,6 @@ namespace UnityEngine
 
         public bool isPlaying { get { return States.Exists(s => s.enabled); } }
 
-        public bool IsPlaying(string name)
-        {
-            AnimationState s = this[name];
-            return s != null && s.enabled;
-        }
-
         public bool Play()
         {
             return !(clip is null) && Play(clip.name);
@@ -217,12 +210,8 @@ namespace UnityEngine
     public struct AnimatorStateInfo
     {
         internal int hash;
-        internal float norm;
-        internal float len;
 
         public int nameHash { get { return hash; } }
-        public float normalizedTime { get { return norm; } }
-        public float length { get { return len; } }
     }
 
     // Loaded from a Resources ".controller" text; the first state is the default one:
@@ -296,7 +285,6 @@ namespace UnityEngine
         public RuntimeAnimatorController runtimeAnimatorController;
         public float speed = 1f;
         [NonSerialized] readonly Dictionary<string, string> parameters = new Dictionary<string, string>();
-        [NonSerialized] readonly HashSet<string> triggers = new HashSet<string>();
         [NonSerialized] RuntimeAnimatorController.State current;
         [NonSerialized] float stateTime;
 
@@ -325,8 +313,6 @@ namespace UnityEngine
 
         public void SetBool(string name, bool value) { parameters[name] = value ? "true" : "false"; }
         public void SetInteger(string name, int value) { parameters[name] = value.ToString(CultureInfo.InvariantCulture); }
-        public void SetFloat(string name, float value) { parameters[name] = value.ToString(CultureInfo.InvariantCulture); }
-        public void SetTrigger(string name) { parameters[name] = "true"; triggers.Add(name); }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
@@ -335,22 +321,12 @@ namespace UnityEngine
             {
                 return new AnimatorStateInfo();
             }
-            return new AnimatorStateInfo { hash = StringToHash("Base Layer." + s.name), norm = s.length > 0f ? stateTime / s.length : 0f, len = s.length };
+            return new AnimatorStateInfo { hash = StringToHash("Base Layer." + s.name) };
         }
 
         public bool IsInTransition(int layerIndex)
         {
             return false;
-        }
-
-        public void Play(string stateName)
-        {
-            RuntimeAnimatorController.State s = runtimeAnimatorController is null ? null : runtimeAnimatorController.Find(stateName);
-            if (s != null)
-            {
-                current = s;
-                stateTime = 0f;
-            }
         }
 
         bool Matches(RuntimeAnimatorController.State s)
@@ -382,16 +358,6 @@ namespace UnityEngine
             {
                 stateTime += dt * speed;
                 enter = s.next != null && stateTime >= s.length ? runtimeAnimatorController.Find(s.next) : null;
-            }
-            else
-            {
-                foreach (string[] cond in enter.when)
-                {
-                    if (triggers.Remove(cond[0]))
-                    {
-                        parameters.Remove(cond[0]);
-                    }
-                }
             }
             if (enter != null)
             {

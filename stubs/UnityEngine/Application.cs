@@ -18,15 +18,10 @@ namespace UnityEngine
     public static class Application
     {
         static string loadedName = "";
-        static int loadedIndex = -1;
 
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
-        public static bool isEditor { get { return false; } }
-        public static bool isPlaying { get { return true; } }
         public static string loadedLevelName { get { return loadedName; } }
-        public static int loadedLevel { get { return loadedIndex; } }
         public static string dataPath { get { return AppContext.BaseDirectory.TrimEnd('/', '\\'); } }
-        public static string streamingAssetsPath { get { return Path.Combine(dataPath, "StreamingAssets"); } }
 
         public static string persistentDataPath
         {
@@ -68,7 +63,6 @@ namespace UnityEngine
         internal static void SetLoaded(string name)
         {
             loadedName = name;
-            loadedIndex = BuildOrder().IndexOf(name);
         }
 
         static List<string> BuildOrder()
@@ -107,7 +101,6 @@ namespace UnityEngine
         internal static void Reset()
         {
             loadedName = "";
-            loadedIndex = -1;
             quitRequested = false;
         }
     }
@@ -182,10 +175,8 @@ namespace UnityEngine
             Save();
         }
 
-        public static void SetInt(string key, int value) { Set(key, value); }
         public static void SetFloat(string key, float value) { Set(key, value); }
         public static void SetString(string key, string value) { Set(key, value ?? ""); }
-        public static int GetInt(string key, int defaultValue = 0) { return Prefs.TryGetValue(key, out object v) && v is int i ? i : defaultValue; }
         public static float GetFloat(string key, float defaultValue = 0f) { return Prefs.TryGetValue(key, out object v) && v is float f ? f : defaultValue; }
         public static string GetString(string key, string defaultValue = "") { return Prefs.TryGetValue(key, out object v) && v is string s ? s : defaultValue; }
         public static bool HasKey(string key) { return Prefs.ContainsKey(key); }
@@ -220,11 +211,7 @@ namespace UnityEngine
 
     public enum TouchPhase
     {
-        Began,
-        Moved,
-        Stationary,
-        Ended,
-        Canceled
+        Moved
     }
 
     public struct Touch
@@ -237,7 +224,6 @@ namespace UnityEngine
     public static class Input
     {
         public static int touchCount { get { return 0; } }
-        public static Vector3 mousePosition { get { return Vector3.zero; } }
 
         public static Touch GetTouch(int index)
         {
@@ -245,20 +231,14 @@ namespace UnityEngine
         }
 
         public static bool GetMouseButton(int button) { return false; }
-        public static bool GetMouseButtonDown(int button) { return false; }
-        public static bool GetMouseButtonUp(int button) { return false; }
         public static float GetAxis(string axisName) { return 0f; }
-        public static bool GetKey(KeyCode key) { return false; }
         public static bool GetKeyDown(KeyCode key) { return false; }
         public static bool GetKeyUp(KeyCode key) { return false; }
     }
 
     public enum FullScreenMovieControlMode
     {
-        Full,
-        Minimal,
-        CancelOnInput,
-        Hidden
+        CancelOnInput
     }
 
     public static class Handheld
@@ -272,8 +252,7 @@ namespace UnityEngine
 
     public enum CursorMode
     {
-        Auto,
-        ForceSoftware
+        Auto
     }
 
     // No pointer is drawn.
@@ -298,7 +277,6 @@ namespace UnityEngine
 #pragma warning disable CS8981
     public struct jvalue
     {
-        public IntPtr l;
     }
 #pragma warning restore CS8981
 

@@ -12,7 +12,6 @@
 //   EngineLoop.IsIdle                       nothing timed pending: no WWW, level load, Invoke, WaitForSeconds,
 //                                           Destroy or playing animation, and no Awake/Start in the last frames
 //   EngineLoop.AllObjects                   live scene objects, roots and children, in creation order
-//   EngineLoop.QuitRequested               Application.Quit was called
 //   EngineLoop.BusyChecks                   extra "still busy" tests other stand-ins may add (e.g. tweens)
 using System;
 using System.Collections;
@@ -58,11 +57,6 @@ namespace UnityEngine
         static int lastActivity;
         static bool inEndOfFrame;
         static bool wasWaiting;
-
-        public static bool QuitRequested
-        {
-            get { return Application.quitRequested; }
-        }
 
         public static IEnumerable<GameObject> AllObjects
         {
@@ -241,12 +235,10 @@ namespace UnityEngine
             }
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
             {
-                foreach (Type t in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
+                Type t = req.m_Type0;
+                if (t != null && go.GetComponent(t) is null && !t.IsAbstract)
                 {
-                    if (t != null && go.GetComponent(t) is null && !t.IsAbstract)
-                    {
-                        AddComponent(go, t);
-                    }
+                    AddComponent(go, t);
                 }
             }
             Component c;

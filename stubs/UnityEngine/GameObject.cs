@@ -172,16 +172,6 @@ namespace UnityEngine
             return (T)GetComponentInParent(typeof(T));
         }
 
-        public void SendMessage(string methodName)
-        {
-            Messages.Send(this, methodName, null, false, SendMessageOptions.RequireReceiver);
-        }
-
-        public void SendMessage(string methodName, object value)
-        {
-            Messages.Send(this, methodName, value, true, SendMessageOptions.RequireReceiver);
-        }
-
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
             Messages.Send(this, methodName, value, true, options);
@@ -192,33 +182,9 @@ namespace UnityEngine
             Messages.Send(this, methodName, null, false, options);
         }
 
-        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            bool any = false;
-            foreach (Component c in GetComponentsInChildren(typeof(MonoBehaviour)))
-            {
-                any |= Messages.Call(c, methodName, value, !(value is null));
-            }
-            Messages.Complain(any, methodName, options);
-        }
-
-        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            bool any = false;
-            for (Transform t = tr; !(t is null); t = t.parentT)
-            {
-                foreach (Component c in t.go.components.ToArray())
-                {
-                    any |= Messages.Call(c, methodName, value, !(value is null));
-                }
-            }
-            Messages.Complain(any, methodName, options);
-        }
-
         public Renderer renderer { get { return GetComponent<Renderer>(); } }
         public Collider collider { get { return GetComponent<Collider>(); } }
         public Camera camera { get { return GetComponent<Camera>(); } }
-        public Animation animation { get { return GetComponent<Animation>(); } }
         public AudioSource audio { get { return GetComponent<AudioSource>(); } }
 
         // Names ("Panel"), relative paths ("a/b") and absolute paths ("/Root/a/b"); active objects only.
@@ -248,12 +214,6 @@ namespace UnityEngine
                 }
             }
             return null;
-        }
-
-        public static GameObject FindWithTag(string tag)
-        {
-            GameObject[] all = FindGameObjectsWithTag(tag);
-            return all.Length > 0 ? all[0] : null;
         }
 
         public static GameObject[] FindGameObjectsWithTag(string tag)

@@ -8,17 +8,12 @@ namespace UnityEngine
 {
     public enum TextureFormat
     {
-        Alpha8 = 1,
-        RGB24 = 3,
-        RGBA32 = 4,
-        ARGB32 = 5
+        RGB24 = 3
     }
 
     public enum ScaleMode
     {
-        StretchToFill,
-        ScaleAndCrop,
-        ScaleToFit
+        ScaleAndCrop
     }
 
     public class Texture : Object
@@ -53,12 +48,6 @@ namespace UnityEngine
 
         public void Apply()
         {
-        }
-
-        public void Resize(int width, int height)
-        {
-            m_Width = width;
-            m_Height = height;
         }
 
         public byte[] EncodeToPNG()
@@ -146,12 +135,6 @@ namespace UnityEngine
 
         public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
 
-        public Material sharedMaterial
-        {
-            get { return m_Material; }
-            set { m_Material = value; instanced = false; }
-        }
-
         // Like Unity, the first read gives this renderer its own copy of the shared material.
         public Material material
         {
@@ -187,23 +170,16 @@ namespace UnityEngine
     public class BoxCollider : Collider
     {
         [SerializeField] Vector3 m_Center;
-        [SerializeField] Vector3 m_Size = Vector3.one;
 
         public Vector3 center { get { return m_Center; } set { m_Center = value; } }
-        public Vector3 size { get { return m_Size; } set { m_Size = value; } }
     }
 
     public sealed class Camera : Behaviour
     {
-        [SerializeField] float m_Depth;
         [SerializeField] float m_FieldOfView = 60f;
-        [SerializeField] bool m_Orthographic;
         [SerializeField] float m_OrthographicSize = 5f;
         [SerializeField] Rect m_Rect = new Rect(0f, 0f, 1f, 1f);
 
-        public float depth { get { return m_Depth; } set { m_Depth = value; } }
-        public float fieldOfView { get { return m_FieldOfView; } set { m_FieldOfView = value; } }
-        public bool orthographic { get { return m_Orthographic; } set { m_Orthographic = value; } }
         public float orthographicSize { get { return m_OrthographicSize; } set { m_OrthographicSize = value; } }
         public Rect rect { get { return m_Rect; } set { m_Rect = value; } }
         public RenderTexture targetTexture { get; set; }
@@ -246,10 +222,10 @@ namespace UnityEngine
             }
         }
 
-        // Half the view height at a distance: orthographic size, or from the field of view.
+        // Half the view height at a distance, from the field of view (no camera here is orthographic).
         float HalfHeight(float distance)
         {
-            float hh = m_Orthographic ? m_OrthographicSize : Mathf.Tan(m_FieldOfView * 0.5f * Mathf.Deg2Rad) * distance;
+            float hh = Mathf.Tan(m_FieldOfView * 0.5f * Mathf.Deg2Rad) * distance;
             return Mathf.Abs(hh) < 1e-6f ? 1e-6f : hh;
         }
 
@@ -259,14 +235,6 @@ namespace UnityEngine
             Rect r = PixelRect;
             float hh = HalfHeight(v.z), hw = hh * r.width / r.height;
             return new Vector3(r.x + (v.x / hw * 0.5f + 0.5f) * r.width, r.y + (v.y / hh * 0.5f + 0.5f) * r.height, v.z);
-        }
-
-        public Vector3 ScreenToWorldPoint(Vector3 s)
-        {
-            Rect r = PixelRect;
-            float hh = HalfHeight(s.z), hw = hh * r.width / r.height;
-            Vector3 v = new Vector3(((s.x - r.x) / r.width - 0.5f) * 2f * hw, ((s.y - r.y) / r.height - 0.5f) * 2f * hh, s.z);
-            return transform.position + transform.rotation * v;
         }
     }
 

@@ -7,8 +7,6 @@ namespace UnityEngine
 {
     public class MonoBehaviour : Behaviour
     {
-        public bool useGUILayout { get; set; } = true;
-
         public static void print(object message)
         {
             Debug.Log(message);
@@ -39,16 +37,6 @@ namespace UnityEngine
         public void StopCoroutine(string methodName)
         {
             EngineLoop.StopCoroutines(this, c => c.method == methodName);
-        }
-
-        public void StopCoroutine(IEnumerator routine)
-        {
-            EngineLoop.StopCoroutines(this, c => ReferenceEquals(c.routine, routine));
-        }
-
-        public void StopCoroutine(Coroutine routine)
-        {
-            EngineLoop.StopCoroutines(this, c => ReferenceEquals(c, routine));
         }
 
         public void StopAllCoroutines()

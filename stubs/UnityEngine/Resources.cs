@@ -39,11 +39,6 @@ namespace UnityEngine
             return Load(path, typeof(Object));
         }
 
-        public static T Load<T>(string path) where T : Object
-        {
-            return (T)Load(path, typeof(T));
-        }
-
         public static Object Load(string path, Type type)
         {
             foreach (string ext in Extensions)
@@ -64,10 +59,6 @@ namespace UnityEngine
                 }
             }
             return null;
-        }
-
-        public static void UnloadUnusedAssets()
-        {
         }
 
         internal static void Reset()

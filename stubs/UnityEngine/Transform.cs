@@ -91,11 +91,6 @@ namespace UnityEngine
             set { SetParent(value, true); }
         }
 
-        public void SetParent(Transform p)
-        {
-            SetParent(p, true);
-        }
-
         public void SetParent(Transform p, bool worldPositionStays)
         {
             if (ReferenceEquals(p, parentT))
@@ -195,11 +190,6 @@ namespace UnityEngine
             {
                 rotation = Quaternion.LookRotation(d, worldUp);
             }
-        }
-
-        public void LookAt(Vector3 target)
-        {
-            LookAt(target, Vector3.up);
         }
     }
 }

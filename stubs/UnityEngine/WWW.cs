@@ -18,11 +18,6 @@ namespace UnityEngine
             fields.Add(new KeyValuePair<string, string>(fieldName, value ?? ""));
         }
 
-        public void AddField(string fieldName, int value)
-        {
-            AddField(fieldName, value.ToString());
-        }
-
         public void AddBinaryData(string fieldName, byte[] contents, string fileName = null, string mimeType = null)
         {
             files.Add((fieldName, contents, fileName ?? fieldName + ".dat", mimeType ?? "application/octet-stream"));
@@ -72,7 +67,6 @@ namespace UnityEngine
 
         public string url { get; private set; }
         public bool isDone { get { return landed; } }
-        public float progress { get { return landed ? 1f : 0f; } }
         public string error { get { return landed ? failure : null; } }
         public byte[] bytes { get { return landed && body != null ? body : new byte[0]; } }
         public string text { get { return Encoding.UTF8.GetString(bytes); } }
