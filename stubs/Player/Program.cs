@@ -73,7 +73,10 @@ public static class Player
                 problem = Drag(rest);
                 break;
             case "scan":
-                EasyCodeScanner.SimulateScan(rest);
+                if (!EasyCodeScanner.SimulateScan(rest))
+                {
+                    problem = "the scanner is not open";
+                }
                 break;
             default:
                 problem = "commands: tap NAME, type NAME TEXT, drag NAME DX DY, scan CODE, wait SECONDS, show, quit";
