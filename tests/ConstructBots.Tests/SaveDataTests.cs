@@ -3,7 +3,7 @@ using Xunit;
 public class SaveDataTests
 {
     [Fact]
-    public void SavedUserWithCoinsBotAndSparePartLoadsOnNextStart()
+    public void SavedUserWithCoinsBotSparePartAndBattleWinsLoadsOnNextStart()
     {
         TestGame.NewDataPath();
         TestGame.StartDataManager();
@@ -17,6 +17,7 @@ public class SaveDataTests
         spare.Health = 0.5f;
         user.MarkPartAvailable(spare);
         user.AddCoins(25);
+        DataManager.Instance.GetMissionData(0).GetBattle(1).Wins = 2;
         Assert.True(user.UpdateBotData(null, bot));
 
         TestGame.StartDataManager();
@@ -26,5 +27,6 @@ public class SaveDataTests
         Assert.Equal("Swift Falcon", loaded.GetBot(0).Name);
         Assert.Equal("a_head", loaded.GetBot(0).GetParts()[0].id);
         Assert.Equal(0.5f, loaded.GetUnusedParts()[0].Health);
+        Assert.Equal(2, DataManager.Instance.GetMissionData(0).GetBattle(1).Wins);
     }
 }
