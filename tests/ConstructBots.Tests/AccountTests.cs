@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -166,16 +167,24 @@ public class AccountTests : IDisposable
         Play("tap Start");
         Environment.SetEnvironmentVariable("CB_OFFLINE", "1");
         TestGame.BootToMenu();
-        DataManager.User.AddCoins(300);
-        ServerHandler.instance.UpdateUser(DataManager.User.UserID, "upload");
+        // What the build scene does with a bought bot: the offline reply predicts the balance.
+        BotData bot = new BotData();
+        bot.SetName("Swift Falcon");
+        Hashtable reply = null;
+        ServerHandler.instance.onSuccess += response => reply = response;
+        ServerHandler.instance.PurchaseBot(DataManager.User.UserID, 500, bot);
+        EngineLoop.RunUntilIdle();
+        Assert.Equal(DataManager.STARTING_COIN_VALUE - 500, reply["coins"]);
         Assert.True(DataManager.Instance.offlineDataExists);
-        DataManager.Instance.SaveUserData();
-        Assert.DoesNotContain("200300", File.ReadAllText(_state));
+        DataManager.User.SetCoins((int)reply["coins"]);
+        DataManager.User.UpdateBotData(null, bot);
+        Assert.DoesNotContain("199500", File.ReadAllText(_state));
 
         Environment.SetEnvironmentVariable("CB_OFFLINE", null);
         TestGame.BootToMenu();
         Assert.False(DataManager.Instance.offlineDataExists);
-        Assert.Contains("200300", File.ReadAllText(_state));
+        Assert.Contains("199500", File.ReadAllText(_state));
+        Assert.Contains("Swift Falcon", File.ReadAllText(_state));
         Assert.Contains("\"offlineDataExists\":\"false\"", File.ReadAllText(Path.Combine(Environment.GetEnvironmentVariable("CB_DATA_PATH"), "offline.json")));
     }
 }
