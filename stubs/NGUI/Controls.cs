@@ -246,6 +246,13 @@ public class UISlider : MonoBehaviour
         UpdateForeground();
     }
 
+    // A drag along x moves the value by the dragged share of the foreground's full width.
+    void OnDrag(Vector2 delta)
+    {
+        if (!mInit) Init();
+        if (enabled) Set(rawValue + delta.x / mSize.x);
+    }
+
     // A change scales the foreground and calls onValueChange.
     void Set(float input)
     {

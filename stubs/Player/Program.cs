@@ -124,6 +124,13 @@ public static class Player
         string[] parts = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
         float dx, dy;
         GameObject target = parts.Length == 3 ? Find(parts[0]) : null;
+        UISlider slider = target != null ? target.GetComponentInParent<UISlider>() : null;
+        if (slider != null && float.TryParse(parts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out dx)
+            && float.TryParse(parts[2], NumberStyles.Float, CultureInfo.InvariantCulture, out dy))
+        {
+            slider.SendMessage("OnDrag", new Vector2(dx, dy), SendMessageOptions.RequireReceiver);
+            return null;
+        }
         UIDraggablePanel panel = target != null ? target.GetComponentInParent<UIDraggablePanel>() : null;
         if (panel == null || !float.TryParse(parts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out dx)
             || !float.TryParse(parts[2], NumberStyles.Float, CultureInfo.InvariantCulture, out dy))
