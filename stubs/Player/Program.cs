@@ -1,10 +1,11 @@
 // Stand-in for the device and the Unity player: loads build index 0 (Loader_Scene), runs frames until the game is
 // idle, takes one command a line from standard input and prints the screen after each. It knows no game rule.
 //   tap NAME | type NAME TEXT | drag NAME DX DY | scan CODE | wait SECONDS | show | quit
-// NAME is an active object's name or the end of its path ("Panel/LoginButton").
+// NAME is an active object's name or the end of its path ("Panel/LoginButton"); NAME#N is the Nth of several.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using System.Text;
 using UnityEngine;
 
@@ -141,10 +142,20 @@ public static class Player
         return null;
     }
 
-    /// <summary>The last active object whose name or path end is the given name.</summary>
+    /// <summary>The last active object whose name or path end is the given name; NAME#N picks the Nth on the screen.</summary>
     public static GameObject Find(string name)
     {
-        GameObject found = null;
+        int hash = name.LastIndexOf('#'), nth;
+        if (hash > 0 && int.TryParse(name.Substring(hash + 1), out nth))
+        {
+            return FindAll(name.Substring(0, hash)).ElementAtOrDefault(nth - 1);
+        }
+        return FindAll(name).LastOrDefault();
+    }
+
+    private static List<GameObject> FindAll(string name)
+    {
+        List<GameObject> found = new List<GameObject>();
         foreach (GameObject go in EngineLoop.AllObjects)
         {
             if (!go.activeInHierarchy)
@@ -154,7 +165,7 @@ public static class Player
             string path = PathOf(go);
             if (ShortName(go) == name || path == name || path.EndsWith("/" + name))
             {
-                found = go;
+                found.Add(go);
             }
         }
         return found;

@@ -71,12 +71,9 @@ public class SettingsTests
             Hashtable video = (Hashtable)MiniJSON.JsonDecode(lines[i]);
             Transform tile = grid.GetChild(i);
             Assert.Equal(Localization.Localize("VideoGallery." + video["nameKey"]), tile.Find("Name").GetComponent<UILabel>().text);
-            string output = TestGame.Output(() =>
-            {
-                tile.Find("PlayButton").gameObject.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
-                EngineLoop.RunUntilIdle();
-            });
+            string output = TestGame.Output(() => Assert.Null(Player.Tap("PlayButton#" + (i + 1))));
             Assert.Equal("PlayFullScreenMovie: " + video["video"] + ".mp4", output.Trim());
+            EngineLoop.RunUntilIdle();
         }
         Assert.DoesNotContain("VideoGallery/", Player.Run("tap VideoGallery/BackButton"));
     }
