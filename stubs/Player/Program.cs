@@ -125,6 +125,14 @@ public static class Player
         float dx, dy;
         GameObject target = parts.Length == 3 ? Find(parts[0]) : null;
         UIDraggablePanel panel = target != null ? target.GetComponentInParent<UIDraggablePanel>() : null;
+        // An object outside the UI (the 3D view): a finger moving across the screen, read through Input.
+        if (target != null && target.GetComponentInParent<UIPanel>() == null
+            && float.TryParse(parts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out dx)
+            && float.TryParse(parts[2], NumberStyles.Float, CultureInfo.InvariantCulture, out dy))
+        {
+            Input.MoveTouch(new Vector2(dx, dy));
+            return null;
+        }
         if (panel == null || !float.TryParse(parts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out dx)
             || !float.TryParse(parts[2], NumberStyles.Float, CultureInfo.InvariantCulture, out dy))
         {
@@ -189,6 +197,11 @@ public static class Player
             {
                 screen.AppendLine("slider   " + path + ": " + slider.sliderValue.ToString("0.00", CultureInfo.InvariantCulture));
             }
+            Renderer spot = go.GetComponent<Collider>() != null && go.GetComponentInParent<UIPanel>() == null ? go.GetComponent<Renderer>() : null;
+            if (spot != null && spot.enabled)
+            {
+                screen.AppendLine("spot     " + path);
+            }
             UIImageButton imageButton = go.GetComponent<UIImageButton>();
             if (imageButton != null || go.GetComponent<UIButton>() != null)
             {
@@ -207,11 +220,24 @@ public static class Player
 
     private static string PathOf(GameObject go)
     {
-        string path = ShortName(go);
+        string path = NodeName(go);
         for (Transform parent = go.transform.parent; parent != null; parent = parent.parent)
         {
-            path = ShortName(parent.gameObject) + "/" + path;
+            path = NodeName(parent.gameObject) + "/" + path;
         }
         return path;
+    }
+
+    /// <summary>The short name; the second and later of same-named siblings (list rows) get [2], [3]...</summary>
+    private static string NodeName(GameObject go)
+    {
+        string name = ShortName(go);
+        Transform parent = go.transform.parent;
+        int index = 1;
+        for (int i = 0; parent != null && parent.GetChild(i) != go.transform; i++)
+        {
+            index += ShortName(parent.GetChild(i).gameObject) == name ? 1 : 0;
+        }
+        return index > 1 ? name + "[" + index + "]" : name;
     }
 }

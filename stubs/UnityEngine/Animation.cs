@@ -287,6 +287,7 @@ namespace UnityEngine
         [NonSerialized] readonly Dictionary<string, string> parameters = new Dictionary<string, string>();
         [NonSerialized] RuntimeAnimatorController.State current;
         [NonSerialized] float stateTime;
+        [NonSerialized] bool transition;
 
         // FNV-1a over the UTF-16 code units: stable across runs.
         public static int StringToHash(string name)
@@ -324,9 +325,10 @@ namespace UnityEngine
             return new AnimatorStateInfo { hash = StringToHash("Base Layer." + s.name) };
         }
 
+        // A change of state that parameters caused blends over the next frame.
         public bool IsInTransition(int layerIndex)
         {
-            return false;
+            return transition;
         }
 
         bool Matches(RuntimeAnimatorController.State s)
@@ -354,6 +356,7 @@ namespace UnityEngine
                 return;
             }
             RuntimeAnimatorController.State enter = runtimeAnimatorController.states.Find(c => c.when != null && c != s && Matches(c));
+            transition = !(enter is null);
             if (enter is null)
             {
                 stateTime += dt * speed;

@@ -220,14 +220,28 @@ namespace UnityEngine
         public TouchPhase phase { get; internal set; }
     }
 
-    // No input device: the player program drives the game through NGUI's event calls instead.
+    // No input device: the player program drives the game through NGUI's event calls instead, and a drag on the
+    // screen outside NGUI is one touch that moves during the next frame.
     public static class Input
     {
-        public static int touchCount { get { return 0; } }
+        static int touchFrame = -1;
+        static Vector2 touchDelta;
+
+        public static int touchCount { get { return Time.frameCount == touchFrame ? 1 : 0; } }
 
         public static Touch GetTouch(int index)
         {
-            throw new ArgumentOutOfRangeException(nameof(index), "Index out of bounds.");
+            if (index != 0 || touchCount == 0)
+            {
+                throw new ArgumentOutOfRangeException(nameof(index), "Index out of bounds.");
+            }
+            return new Touch { deltaPosition = touchDelta, phase = TouchPhase.Moved };
+        }
+
+        public static void MoveTouch(Vector2 delta)
+        {
+            touchDelta = delta;
+            touchFrame = Time.frameCount + 1;
         }
 
         public static bool GetMouseButton(int button) { return false; }

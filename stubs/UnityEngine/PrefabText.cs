@@ -81,6 +81,11 @@ namespace UnityEngine
                         GameObject go = Node(doc, line.Substring(0, colon).Trim(), true);
                         foreach (string typeName in line.Substring(colon + 1).Split((char[])null, StringSplitOptions.RemoveEmptyEntries))
                         {
+                            if (typeName.StartsWith("@"))
+                            {
+                                go = Place(doc, go, line.Substring(0, colon).Trim(), typeName.Substring(1));
+                                continue;
+                            }
                             Type t = FindType(typeName);
                             if (t is null)
                             {
@@ -163,8 +168,43 @@ namespace UnityEngine
             return Create(doc, path.Substring(slash + 1), parent, path);
         }
 
+        // "path: @Prefab" puts a copy of a Resources prefab at the path, under the path's name.
+        static GameObject Place(Doc doc, GameObject go, string path, string prefab)
+        {
+            GameObject copy = (GameObject)Object.Instantiate(Resources.Load(prefab, typeof(GameObject)) ?? throw new FormatException("no resource " + prefab));
+            copy.name = go.name;
+            copy.tr.lp = go.tr.lp;
+            if (go.tr.parentT is null)
+            {
+                doc.roots[doc.roots.IndexOf(go)] = copy;
+            }
+            else
+            {
+                go.tr.parentT.children[go.tr.parentT.children.IndexOf(go.tr)] = copy.tr;
+                copy.tr.parentT = go.tr.parentT;
+            }
+            doc.created[doc.created.IndexOf(go)] = copy;
+            Register(doc, copy, path);
+            return copy;
+        }
+
+        static void Register(Doc doc, GameObject go, string path)
+        {
+            doc.byPath[path] = go;
+            foreach (Transform t in go.tr.children)
+            {
+                Register(doc, t.go, path + "/" + t.go.name);
+            }
+        }
+
         static void SetField(Doc doc, string target, string value)
         {
+            // "path.active = false": the object starts inactive.
+            if (target.EndsWith(".active", StringComparison.Ordinal) && Node(doc, target.Substring(0, target.Length - 7), false) is GameObject inactive)
+            {
+                inactive.selfActive = bool.Parse(value);
+                return;
+            }
             for (int i = target.LastIndexOf('.'); i >= 0; i = i == 0 ? -1 : target.LastIndexOf('.', i - 1))
             {
                 GameObject go = i == 0 ? doc.root : Node(doc, target.Substring(0, i), false);
