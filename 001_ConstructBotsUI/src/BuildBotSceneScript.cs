@@ -125,10 +125,10 @@ public class BuildBotSceneScript : MonoBehaviour
                     break;
 
                 case States.ChooseName:
-					// Only a move to a state other than EditBot records the name. It is sent as
+					// Only a move to a state other than EditBot, once a name is picked, records the name. It is sent as
 					// its first and second space-separated words, so "Iron Max" gives "Iron" and
 					// "Max".
-					if(state == States.EditBot) { 
+					if(state == States.EditBot || DataManager.User.GetCurrentBot().Name == string.Empty) { 
 						// do nothing. For name tracking below, if we are going back to free build don't track yet
 					} else {
 						// track name, either from back button or from next button
@@ -1307,12 +1307,12 @@ public class BuildBotSceneScript : MonoBehaviour
         if (shoppingPart != null && shoppingPart.id == part.id)
         {
             shoppingCart.RemovePart(part);
-            botPartManager.ClearParts(part.socketId, false);
+            botPartManager.ClearParts(part.socketId, true);
         }
         else if (botPartManager.GetIsPartAttached(part))
         {
             print("remove part from already built bot");
-            botPartManager.ClearParts(part.socketId, false);
+            botPartManager.ClearParts(part.socketId, true);
             DispatchChangeEvent();
         }
         else
@@ -1323,7 +1323,7 @@ public class BuildBotSceneScript : MonoBehaviour
 
     public void ClearAllParts()
     {
-        botPartManager.ClearAllParts(false);
+        botPartManager.ClearAllParts(true);
         shoppingCart.ClearCart();
         HotSpot.SetAllVisible(true);
     }

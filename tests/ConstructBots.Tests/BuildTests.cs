@@ -81,7 +81,11 @@ public class BuildTests : IDisposable
         Assert.Contains("BuildPartPanel/Parts/List/PartInfoView/Remove", screen);
         Assert.Contains("nothing active is called MainPanel/Next", Player.Run("tap MainPanel/Next"));
         FillRequiredSockets("tap BuildColorPanel/Red;tap BuildColorPanel/Done;tap BuildPartPanel/Close");
-        screen = NameAndBuy();
+        // Back from the name step keeps the side picked.
+        screen = Play("tap MainPanel/Next;tap Autobot;tap MainPanel/Next;tap MainPanel/Back");
+        Assert.Contains("BuildFactionPanel/Autobot: [x]", screen);
+        Assert.Contains("button   MainPanel/Next", screen);
+        screen = Play("tap MainPanel/Next;drag Left 0 190;drag Right 0 190;tap Done;tap BuildReadyToPurchase/Buy");
         Assert.Contains("button   ShareButton", screen);
         Assert.DoesNotContain("MainPanel/Next", screen);
 
@@ -158,6 +162,7 @@ public class BuildTests : IDisposable
         Assert.Contains("Confirmation/Message: \"Remove all parts from this bot?\"", Play("tap EraseButton"));
         string screen = Play("tap Confirmation/Yes");
         Assert.Contains("spot     Robot/Bot/Body/HeadSpot", screen);
+        Assert.Contains("slider   MainPanel/Stats/Armor: 0.00", screen);
         Assert.Contains("Confirmation/Message: \"Leave without saving your bot?\"", Play("tap HomeButton"));
         Assert.Contains("== MainMenu_Page ==", Play("tap Confirmation/Yes"));
     }
