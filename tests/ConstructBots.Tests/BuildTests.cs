@@ -101,6 +101,24 @@ public class BuildTests : IDisposable
     }
 
     [Fact]
+    public void EditingASavedBotSkipsSideAndNameAndEquipsAnOwnedPart()
+    {
+        TestGame.BootToMenu();
+        FillRequiredSockets();
+        NameAndBuy();
+        DataManager.User.SetCurrentBot(DataManager.User.GetBot(0));
+        Application.LoadLevel("Build_Page");
+        string screen = Play("show;tap HeadSpot;tap PartInfoView[2]/Buy;tap BuildPartPanel/Close;tap HeadSpot");
+        Assert.Contains("PartInfoView/Equip", screen);
+        Play("tap PartInfoView/Equip;tap BuildPartPanel/Close");
+        Assert.Contains("BuildReadyToPurchase/Buy", Play("tap MainPanel/Next"));
+        Play("tap BuildReadyToPurchase/Buy");
+        Assert.Equal(1, DataManager.User.GetBotCount());
+        Assert.Equal("b_head", Array.Find(DataManager.User.GetBot(0).GetParts(), part => part.socketId == "head").id);
+        Assert.Equal(199400, DataManager.User.GetAvailableCoins());
+    }
+
+    [Fact]
     public void RegisteredUserBuysThroughTheServerAndTheServerErrorIsShown()
     {
         TestGame.BootToMenu();
