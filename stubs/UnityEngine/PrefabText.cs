@@ -2,6 +2,8 @@
 //   # comment
 //   Panel/Button: UIButton BoxCollider          object at a path ('.' = the prefab root) and its components
 //   Panel/Label.UILabel.text = "Hello"          <path>.<ComponentType>.<field>[.<subfield>] = <value>
+//   Robot/Bot: @Bot Animator                    a copy of a Resources prefab at the path (then more components)
+//   Panel/Extra.active = false                  the object starts inactive
 // Values: numbers, true/false, "strings", enum names, (x, y[, z[, w]]), @resource, #object, [a, b], null.
 // Scene files use the same lines, but a path starts with a root object's name. Every null serialized
 // reference field left afterwards gets a blank placeholder (a child object or a blank asset).

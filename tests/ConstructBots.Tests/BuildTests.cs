@@ -85,7 +85,11 @@ public class BuildTests : IDisposable
         screen = Play("tap MainPanel/Next;tap Autobot;tap MainPanel/Next;tap MainPanel/Back");
         Assert.Contains("BuildFactionPanel/Autobot: [x]", screen);
         Assert.Contains("button   MainPanel/Next", screen);
-        screen = Play("tap MainPanel/Next;drag Left 0 190;drag Right 0 190;tap Done;tap BuildReadyToPurchase/Buy");
+        Play("tap MainPanel/Next;drag Left 0 190;drag Right 0 190;tap Done");
+        Player.Tap("BuildReadyToPurchase/Buy");
+        EngineLoop.RunFrames(30);
+        Assert.Contains("Notification/Message: \"" + Localization.Localize("Confirm.AddedBot") + "\"", Player.Show());
+        screen = Play("show");
         Assert.Contains("button   ShareButton", screen);
         Assert.DoesNotContain("MainPanel/Next", screen);
 
