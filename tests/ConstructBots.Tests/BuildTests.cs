@@ -105,6 +105,28 @@ public class BuildTests : IDisposable
     }
 
     [Fact]
+    public void AFitPlaysAPoseNowAndThenAndTheHotspotsComeBackAfterIt()
+    {
+        TestGame.BootToMenu();
+        Play("tap BuildButton");
+        Animator animator = GameObject.Find("Robot/Bot").GetComponent<Animator>();
+        bool posed = false;
+        for (int fit = 0; fit < 30 && !posed; fit++)
+        {
+            Play("tap ChestSpot;tap Buy");
+            Player.Tap("BuildPartPanel/Close");
+            for (int frame = 0; frame < 100 && !posed; frame++)
+            {
+                EngineLoop.Frame();
+                posed = animator.GetCurrentAnimatorStateInfo(0).nameHash != Animator.StringToHash("Base Layer.Idle");
+            }
+            Assert.Contains("spot     Robot/Bot/Body/HeadSpot", Play("show"));
+            Assert.Equal(Animator.StringToHash("Base Layer.Idle"), animator.GetCurrentAnimatorStateInfo(0).nameHash);
+        }
+        Assert.True(posed);
+    }
+
+    [Fact]
     public void EditingASavedBotSkipsSideAndNameAndEquipsAnOwnedPart()
     {
         TestGame.BootToMenu();
