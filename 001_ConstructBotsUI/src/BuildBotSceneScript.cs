@@ -1307,12 +1307,12 @@ public class BuildBotSceneScript : MonoBehaviour
         if (shoppingPart != null && shoppingPart.id == part.id)
         {
             shoppingCart.RemovePart(part);
-            botPartManager.ClearParts(part.socketId, false);
+            botPartManager.ClearParts(part.socketId, true);
         }
         else if (botPartManager.GetIsPartAttached(part))
         {
             print("remove part from already built bot");
-            botPartManager.ClearParts(part.socketId, false);
+            botPartManager.ClearParts(part.socketId, true);
             DispatchChangeEvent();
         }
         else
@@ -1323,7 +1323,7 @@ public class BuildBotSceneScript : MonoBehaviour
 
     public void ClearAllParts()
     {
-        botPartManager.ClearAllParts(false);
+        botPartManager.ClearAllParts(true);
         shoppingCart.ClearCart();
         HotSpot.SetAllVisible(true);
     }

@@ -133,6 +133,14 @@ public static class Player
             return null;
         }
         UIDraggablePanel panel = target != null ? target.GetComponentInParent<UIDraggablePanel>() : null;
+        // An object outside the UI (the 3D view): a finger moving across the screen, read through Input.
+        if (target != null && target.GetComponentInParent<UIPanel>() == null
+            && float.TryParse(parts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out dx)
+            && float.TryParse(parts[2], NumberStyles.Float, CultureInfo.InvariantCulture, out dy))
+        {
+            Input.MoveTouch(new Vector2(dx, dy));
+            return null;
+        }
         if (panel == null || !float.TryParse(parts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out dx)
             || !float.TryParse(parts[2], NumberStyles.Float, CultureInfo.InvariantCulture, out dy))
         {
@@ -206,6 +214,11 @@ public static class Player
             if (slider != null)
             {
                 screen.AppendLine("slider   " + path + ": " + slider.sliderValue.ToString("0.00", CultureInfo.InvariantCulture));
+            }
+            Renderer spot = go.GetComponent<Collider>() != null && go.GetComponentInParent<UIPanel>() == null ? go.GetComponent<Renderer>() : null;
+            if (spot != null && spot.enabled)
+            {
+                screen.AppendLine("spot     " + path);
             }
             UIImageButton imageButton = go.GetComponent<UIImageButton>();
             if (imageButton != null || go.GetComponent<UIButton>() != null)

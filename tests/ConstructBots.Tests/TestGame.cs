@@ -36,7 +36,8 @@ public static class TestGame
     public static void UseServerPort(int port)
     {
         string shipped = Path.Combine(AppContext.BaseDirectory, "Resources");
-        string copy = Path.Combine(Path.GetTempPath(), "cb-tests-resources-" + port);
+        // One copy a run and port: a copy left by an earlier build would hold that build's Resources.
+        string copy = Path.Combine(Path.GetTempPath(), "cb-tests-resources-" + Environment.ProcessId + "-" + port);
         if (!Directory.Exists(copy))
         {
             foreach (string file in Directory.GetFiles(shipped, "*", SearchOption.AllDirectories))
