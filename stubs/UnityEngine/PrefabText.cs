@@ -2,6 +2,7 @@
 //   # comment
 //   Panel/Button: UIButton BoxCollider          object at a path ('.' = the prefab root) and its components
 //   Panel/Label.UILabel.text = "Hello"          <path>.<ComponentType>.<field>[.<subfield>] = <value>
+//   Bot: @Bot                                   a copy of a Resources prefab at that path
 // Values: numbers, true/false, "strings", enum names, (x, y[, z[, w]]), @resource, #object, [a, b], null.
 // Scene files use the same lines, but a path starts with a root object's name. Every null serialized
 // reference field left afterwards gets a blank placeholder (a child object or a blank asset).
@@ -78,9 +79,16 @@ namespace UnityEngine
                     }
                     else if (colon >= 0)
                     {
-                        GameObject go = Node(doc, line.Substring(0, colon).Trim(), true);
-                        foreach (string typeName in line.Substring(colon + 1).Split((char[])null, StringSplitOptions.RemoveEmptyEntries))
+                        string[] typeNames = line.Substring(colon + 1).Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+                        GameObject go = typeNames.Length > 0 && typeNames[0].StartsWith("@")
+                            ? Place(doc, line.Substring(0, colon).Trim(), typeNames[0].Substring(1))
+                            : Node(doc, line.Substring(0, colon).Trim(), true);
+                        foreach (string typeName in typeNames)
                         {
+                            if (typeName.StartsWith("@"))
+                            {
+                                continue;
+                            }
                             Type t = FindType(typeName);
                             if (t is null)
                             {
@@ -161,6 +169,35 @@ namespace UnityEngine
             int slash = path.LastIndexOf('/');
             GameObject parent = slash < 0 ? doc.root : Node(doc, path.Substring(0, slash), true);
             return Create(doc, path.Substring(slash + 1), parent, path);
+        }
+
+        // A prefab placed in the file ("Bot: @Bot"): a copy of its tree at that path, its objects reachable by path.
+        static GameObject Place(Doc doc, string path, string prefab)
+        {
+            GameObject copy = (GameObject)Object.Instantiate(Resources.Load(prefab, typeof(GameObject)) ?? throw new FormatException("no prefab " + prefab));
+            int slash = path.LastIndexOf('/');
+            GameObject parent = slash < 0 ? doc.root : Node(doc, path.Substring(0, slash), true);
+            copy.name = path.Substring(slash + 1);
+            if (parent is null)
+            {
+                doc.roots.Add(copy);
+            }
+            else
+            {
+                copy.tr.parentT = parent.tr;
+                parent.tr.children.Add(copy.tr);
+            }
+            Register(doc, copy, path);
+            return copy;
+        }
+
+        static void Register(Doc doc, GameObject go, string path)
+        {
+            doc.byPath[path] = go;
+            foreach (Transform t in go.tr.children)
+            {
+                Register(doc, t.go, path + "/" + t.go.name);
+            }
         }
 
         static void SetField(Doc doc, string target, string value)
