@@ -99,6 +99,7 @@ public class BotGalleryTests
         Player.Run("tap GalleryButton");
         Player.Run("tap BuildMoreBots/Button");
         Assert.Equal("Build_Page", Application.loadedLevelName);
+        Assert.NotSame(earlier, DataManager.User.GetCurrentBot());
         Assert.Null(DataManager.User.GetCurrentBot().Name);
     }
 }
