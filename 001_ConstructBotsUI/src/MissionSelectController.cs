@@ -114,6 +114,7 @@ public class MissionSelectController : MonoBehaviour {
 
 	        previousComplete = controller.GetIsComplete();
 	    }
+	    MissionLocationController.SetAllEnabled(_currentState == States.OpeningMessage);
 
     }
 

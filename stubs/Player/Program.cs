@@ -134,10 +134,15 @@ public static class Player
         return null;
     }
 
-    /// <summary>The last active object whose name or path end is the given name.</summary>
+    /// <summary>The last active object whose name or path end is the given name; "NAME #2" is the second on the screen.</summary>
     public static GameObject Find(string name)
     {
         GameObject found = null;
+        int which = 0, hash = name.LastIndexOf(" #", StringComparison.Ordinal);
+        if (hash > 0 && int.TryParse(name.Substring(hash + 2), out which))
+        {
+            name = name.Substring(0, hash);
+        }
         foreach (GameObject go in EngineLoop.AllObjects)
         {
             if (!go.activeInHierarchy)
@@ -148,6 +153,10 @@ public static class Player
             if (ShortName(go) == name || path == name || path.EndsWith("/" + name))
             {
                 found = go;
+                if (--which == 0)
+                {
+                    break;
+                }
             }
         }
         return found;
