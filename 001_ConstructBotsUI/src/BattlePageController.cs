@@ -305,6 +305,7 @@ public class BattlePageController : MonoBehaviour {
     void HandleBattleRewardComplete ()
     {
         SetState(States.BattleEnd);
+        _nextPanel.GetComponent<BattleEndController>().ScanForMissingParts(0.5f);
     }
 	
 	/// <summary>

@@ -683,8 +683,8 @@ public class ServerHandler : MonoBehaviour
 					
 					if( onSuccess != null )
 					{
-						// Example: a reward of 50 with 200 coins available reports 250.
-						coins = (int)data[0][REWARD] + DataManager.User.GetAvailableCoins();
+						// The reward is already in the available coins (BattlePageController adds it first).
+						coins = DataManager.User.GetAvailableCoins();
 					
 						resultHash.Add( KEY_COINS, coins );
 		
