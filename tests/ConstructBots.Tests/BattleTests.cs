@@ -154,9 +154,25 @@ public class BattleTests : IDisposable
         Hashtable account = (Hashtable)((Hashtable)((Hashtable)MiniJSON.JsonDecode(File.ReadAllText(_state)))["accounts"])["1"];
         Assert.Equal(200300, Convert.ToInt32(account["coins"]));
         Assert.Equal(1.0, ((Hashtable)((Hashtable)account["user"])["missions"])["m1_b1"]);
+
+        screen = Play("tap Battle;tap Mission1");
+        Assert.Contains("BattleSelect/Title", screen);
+        Assert.DoesNotContain("BattleBotGallery", screen);
         TestGame.StartDataManager();
         Assert.Equal(200300, DataManager.User.GetAvailableCoins());
         Assert.Equal(1, DataManager.User.GetBot(0).Wins);
+    }
+
+    [Fact]
+    public void AnOfflineWinCountsItsRewardOnce()
+    {
+        SaveBots("b");
+        Environment.SetEnvironmentVariable("CB_OFFLINE", "1");
+
+        string screen = BootAndPlay(FirstBattle);
+        Assert.Contains("Win: \"VICTORY\"", screen);
+        Assert.Contains("BattleEnd/Bank: \"200300\"", screen);
+        Assert.Equal(200300, DataManager.User.GetAvailableCoins());
     }
 
     [Fact]
