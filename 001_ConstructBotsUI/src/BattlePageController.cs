@@ -304,6 +304,8 @@ public class BattlePageController : MonoBehaviour {
     
     void HandleBattleRewardComplete ()
     {
+        // The doors opened on the reward panel, so the end panel's first bot is scanned from here, once.
+        if (_currentState == States.BattleEnd) return;
         SetState(States.BattleEnd);
         _nextPanel.GetComponent<BattleEndController>().ScanForMissingParts(0.5f);
     }

@@ -159,7 +159,7 @@ public static class Player
                 }
             }
         }
-        return found;
+        return which > 0 ? null : found;
     }
 
     /// <summary>The screen: every active label, input, button, checkbox and slider with its text and state.</summary>

@@ -186,6 +186,7 @@ public class BattleTests : IDisposable
 
         screen = Play("tap Next");
         Assert.Contains("BattleEnd/Bank: \"200900\"", screen);
+        Assert.Contains("BattleEnd/NoDamage", screen);
         screen = Play("tap Battle");
         Assert.Contains("ChooseMission/Message", screen);
         Assert.Contains("Map/Mission1/Cleared", screen);
