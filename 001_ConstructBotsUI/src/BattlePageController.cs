@@ -304,7 +304,9 @@ public class BattlePageController : MonoBehaviour {
     
     void HandleBattleRewardComplete ()
     {
+        // The doors opened on the reward panel, so the end panel's first bot is scanned from here.
         SetState(States.BattleEnd);
+        _nextPanel.GetComponent<BattleEndController>().ScanForMissingParts(0.5f);
     }
 	
 	/// <summary>
