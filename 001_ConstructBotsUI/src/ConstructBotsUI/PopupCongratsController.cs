@@ -23,7 +23,7 @@ namespace ConstructBotsUI
 			yield return new WaitForEndOfFrame();
 			// Plural wording depends on packsToSelect, e.g. 1 gives the singular form and 2 the
 			// plural.
-			_labelBody.text = string.Format(Localization.instance.Get("Congrats.Body"), packsToSelect, PrefabList.instance.LocalizePlural(packsToSelect != 1));
+			_labelBody.text = string.Format(Localization.instance.Get("Congrats.Body"), packsToSelect, PrefabList.instance.LocalizePlural(packsToSelect == 1));
 			_labelSubhead.text = string.Format(Localization.instance.Get("Congrats.Subhead"), packsUnlocked, packsTotal);
 		}
 		
