@@ -1,7 +1,7 @@
 // Stand-in for the device and the Unity player: loads build index 0 (Loader_Scene), runs frames until the game is
 // idle, takes one command a line from standard input and prints the screen after each. It knows no game rule.
 //   tap NAME | type NAME TEXT | drag NAME DX DY | scan CODE | wait SECONDS | show | quit
-// NAME is an active object's name or the end of its path ("Panel/LoginButton").
+// NAME is an active object's name or the end of its path ("Panel/LoginButton"); NAME#N is the N-th such object.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -134,9 +134,18 @@ public static class Player
         return null;
     }
 
-    /// <summary>The last active object whose name or path end is the given name.</summary>
+    /// <summary>The last active object whose name or path end is the given name; NAME#N is the N-th of them on the screen.</summary>
     public static GameObject Find(string name)
     {
+        int hash = name.LastIndexOf('#'), nth;
+        if (hash > 0 && int.TryParse(name.Substring(hash + 1), out nth))
+        {
+            name = name.Substring(0, hash);
+        }
+        else
+        {
+            nth = 0;
+        }
         GameObject found = null;
         foreach (GameObject go in EngineLoop.AllObjects)
         {
@@ -148,9 +157,13 @@ public static class Player
             if (ShortName(go) == name || path == name || path.EndsWith("/" + name))
             {
                 found = go;
+                if (--nth == 0)
+                {
+                    return go;
+                }
             }
         }
-        return found;
+        return nth > 0 ? null : found;
     }
 
     /// <summary>The screen: every active label, input, button, checkbox and slider with its text and state.</summary>
