@@ -1,0 +1,95 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The code scanner jobs from the main menu: ScannerPageController, the camera scanner's stand-in (the player's
+/// "scan CODE") and CheckCodeStep1/2 against the game server stand-in, whose codes are stubs/GameServer/codes.txt.
+/// </summary>
+public class ScannerTests : IDisposable
+{
+    private readonly GameServer _server;
+
+    public ScannerTests()
+    {
+        TestGame.NewDataPath();
+        int port = TestGame.FreePort();
+        TestGame.UseServerPort(port);
+        _server = new GameServer(port, Path.Combine(EngineLoop.ResourcesPath, "strings_en_US.txt"));
+        _server.Start();
+    }
+
+    public void Dispose()
+    {
+        _server.Stop();
+    }
+
+    private static string Play(string commands)
+    {
+        string screen = null;
+        foreach (string command in commands.Split(';'))
+        {
+            screen = Player.Run(command);
+        }
+        return screen;
+    }
+
+    /// <summary>A scan needs a registered user: signs up with the suggested name, then opens the scanner page.</summary>
+    private static string RegisterAndOpenScanner()
+    {
+        TestGame.BootToMenu();
+        Play("tap LoginButton;tap Register;tap NameButton;tap Done;type Age 12;type Password secret1;type Password2 secret1;tap NextButton;"
+            + "tap QuestionButton;drag Questions 0 190;tap Done;type Answer Rex;tap Agree;tap NextButton;tap Start");
+        return Play("tap ScanButton");
+    }
+
+    /// <summary>The tap on the tile that shows the given pack name.</summary>
+    private static string TapPack(string screen, string name)
+    {
+        string[] names = screen.Split('\n').Where(line => line.Contains("PartPackItem/Name:")).ToArray();
+        return "tap Picture#" + (Array.FindIndex(names, line => line.EndsWith("\"" + name + "\"")) + 1);
+    }
+
+    [Fact]
+    public void ValidCodeUnlocksItsPacksAndThePickedPacksPartsReachTheInventoryMarkedNew()
+    {
+        RegisterAndOpenScanner();
+        string screen = Play("tap Scan;scan basic-0001");
+        Assert.Contains("PartPackCongrats/Subhead: \"You unlocked 2 of 4 packs.\"", screen);
+        Assert.Contains("PartPackCongrats/Body: \"Choose 1 part pack.\"", screen);
+        screen = Play("tap PartPackCongrats/OK;" + TapPack(screen, "Strike Pack"));
+        Assert.DoesNotContain("NextButton", screen);
+        screen = Play(TapPack(screen, "Core Pack") + ";tap NextButton");
+        Assert.Contains("PartPackAreYouSure/Subhead: \"Core Pack\"", screen);
+        Assert.Contains("PartPackPartsAdded", Play("tap Yes"));
+        Assert.Equal("MainMenu_Page", Play("tap PartPackPartsAdded/OK").Split('\n')[0].Trim('=', ' '));
+
+        PartData[] parts = DataManager.User.GetUnusedParts();
+        Assert.Equal(new[] { "b_back", "b_chest", "b_head" }, parts.Select(part => part.id).OrderBy(id => id));
+        Assert.All(parts, part => Assert.True(part.isNew));
+    }
+
+    [Fact]
+    public void UnknownCodeShowsTheServersErrorAndAScanClosedWithoutACodeReturnsToTheIntro()
+    {
+        RegisterAndOpenScanner();
+        string screen = Play("tap Scan;scan NOPE-0000");
+        Assert.Contains("ErrorWindow/Message: \"Error 103: That code is not valid.\"", screen);
+        Assert.Contains("button   ScannerIntro/Scan", screen);
+        screen = Play("tap ErrorWindow/Button;tap Scan;scan");
+        Assert.Contains("button   ScannerIntro/Scan", screen);
+        Assert.DoesNotContain("ErrorWindow", screen);
+    }
+
+    [Fact]
+    public void WhatAreCodesOpensItsInfoPanelAndItsBarClosesIt()
+    {
+        string screen = RegisterAndOpenScanner();
+        Assert.Contains("ScannerIntro/WhatAreCodes", screen);
+        screen = Play("tap WhatAreCodes");
+        Assert.Contains("CodesInfo/Body: \"" + Localization.Localize("Scanner.CodesBody") + "\"", screen);
+        Assert.DoesNotContain("CodesInfo", Play("tap CodesInfo/Bar"));
+    }
+}
