@@ -10,14 +10,21 @@ using Xunit;
 /// </summary>
 public class ScannerTests : IDisposable
 {
-    private readonly GameServer _server;
+    private readonly int _port;
+    private readonly string _state = Path.Combine(Path.GetTempPath(), "cb-tests-server-" + Guid.NewGuid().ToString("N") + ".json");
+    private GameServer _server;
 
     public ScannerTests()
     {
         TestGame.NewDataPath();
-        int port = TestGame.FreePort();
-        TestGame.UseServerPort(port);
-        _server = new GameServer(port, Path.Combine(EngineLoop.ResourcesPath, "strings_en_US.txt"));
+        _port = TestGame.FreePort();
+        TestGame.UseServerPort(_port);
+        StartServer();
+    }
+
+    private void StartServer()
+    {
+        _server = new GameServer(_port, Path.Combine(EngineLoop.ResourcesPath, "strings_en_US.txt"), _state);
         _server.Start();
     }
 
@@ -81,6 +88,22 @@ public class ScannerTests : IDisposable
         screen = Play("tap ErrorWindow/Button;tap Scan;scan");
         Assert.Contains("button   ScannerIntro/Scan", screen);
         Assert.DoesNotContain("ErrorWindow", screen);
+    }
+
+    [Fact]
+    public void AFailedStoreShowsTheErrorAndLeavesTheConfirmationToTryAgain()
+    {
+        RegisterAndOpenScanner();
+        string screen = Play("tap Scan;scan PLUS-0002;tap PartPackCongrats/OK");
+        Play(TapPack(screen, "Runner Pack") + ";tap NextButton");
+        _server.Stop();
+        screen = Play("tap Yes");
+        Assert.Contains("ErrorWindow/Message: \"" + Errors.instance.GetErrorFromCode("501") + "\"", screen);
+        Assert.Empty(DataManager.User.GetUnusedParts());
+
+        StartServer(); // the same accounts and codes, as the state file keeps them
+        Assert.Contains("PartPackPartsAdded", Play("tap ErrorWindow/Button;tap Yes"));
+        Assert.Equal(3, DataManager.User.GetUnusedParts().Length);
     }
 
     [Fact]
