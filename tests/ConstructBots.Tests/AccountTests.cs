@@ -3,6 +3,7 @@ using System.Collections;
 using System.IO;
 using UnityEngine;
 using Xunit;
+using static TestGame;
 
 /// <summary>
 /// The account jobs from the main menu, through MasterUIPanelController and ServerHandler, against the game server
@@ -19,8 +20,7 @@ public class AccountTests : IDisposable
         TestGame.NewDataPath();
         int port = TestGame.FreePort();
         TestGame.UseServerPort(port);
-        _server = new GameServer(port, Path.Combine(EngineLoop.ResourcesPath, "strings_en_US.txt"), _state);
-        _server.Start();
+        _server = StartServer(port, _state);
     }
 
     public void Dispose()
@@ -28,22 +28,12 @@ public class AccountTests : IDisposable
         _server.Stop();
     }
 
-    private static string Play(string commands)
-    {
-        string screen = null;
-        foreach (string command in commands.Split(';'))
-        {
-            screen = Player.Run(command);
-        }
-        return screen;
-    }
 
     /// <summary>Signs up with the suggested name and digits on a new device; returns the confirmation screen.</summary>
     private static string Register()
     {
         TestGame.BootToMenu();
-        return Play("tap LoginButton;tap Register;tap NameButton;tap Done;type Age 12;type Password secret1;type Password2 secret1;tap NextButton;"
-            + "tap QuestionButton;drag Questions 0 190;tap Done;type Answer Rex;tap Agree;tap NextButton");
+        return Play(SignUp);
     }
 
     /// <summary>Boots a second device (a new save folder) to the main menu.</summary>

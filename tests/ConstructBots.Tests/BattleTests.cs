@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using Xunit;
+using static TestGame;
 
 /// <summary>
 /// Missions and battles from the menu's battle button, with bots written into the save first (through UserData), and
@@ -34,8 +35,7 @@ public class BattleTests : IDisposable
         TestGame.UseServerPort(port);
         File.WriteAllText(_state, "{\"next_user_id\":2,\"next_bot_id\":1,\"next_image_id\":1,\"used_codes\":{},\"images\":{},\"hall\":[],"
             + "\"accounts\":{\"1\":{\"user_id\":1,\"username\":\"Rex\",\"password\":\"secret1\",\"coins\":0}}}");
-        _server = new GameServer(port, Path.Combine(EngineLoop.ResourcesPath, "strings_en_US.txt"), _state);
-        _server.Start();
+        _server = StartServer(port, _state);
     }
 
     public void Dispose()
@@ -84,15 +84,6 @@ public class BattleTests : IDisposable
         return Play(commands);
     }
 
-    private static string Play(string commands)
-    {
-        string screen = null;
-        foreach (string command in commands.Split(';'))
-        {
-            screen = Player.Run(command);
-        }
-        return screen;
-    }
 
     private static int Count(string screen, string text)
     {

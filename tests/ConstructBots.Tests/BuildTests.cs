@@ -3,6 +3,7 @@ using System.Collections;
 using System.IO;
 using UnityEngine;
 using Xunit;
+using static TestGame;
 
 /// <summary>
 /// Building a bot in Build_Page through BuildBotSceneScript and its panels, as the player taps it, with the game server
@@ -23,7 +24,7 @@ public class BuildTests : IDisposable
     {
         TestGame.NewDataPath();
         TestGame.UseServerPort(_port);
-        StartServer(_state);
+        _server = StartServer(_port, _state);
     }
 
     public void Dispose()
@@ -31,22 +32,6 @@ public class BuildTests : IDisposable
         _server.Stop();
     }
 
-    private void StartServer(string state)
-    {
-        _server = new GameServer(_port, Path.Combine(EngineLoop.ResourcesPath, "strings_en_US.txt"), state);
-        _server.Start();
-    }
-
-    private static string Play(string commands)
-    {
-        string screen = null;
-        foreach (string command in commands.Split(';'))
-        {
-            screen = Player.Run(command);
-            Assert.False(screen.StartsWith("! "), command + " => " + screen);
-        }
-        return screen;
-    }
 
     private static string DataFile(string name)
     {
@@ -144,8 +129,7 @@ public class BuildTests : IDisposable
     public void RegisteredUserBuysThroughTheServerAndTheServerErrorIsShown()
     {
         TestGame.BootToMenu();
-        Play("tap LoginButton;tap Register;tap NameButton;tap Done;type Age 12;type Password secret1;type Password2 secret1;tap NextButton;"
-            + "tap QuestionButton;drag Questions 0 190;tap Done;type Answer Rex;tap Agree;tap NextButton;tap Start");
+        Play(SignUp + ";tap Start");
         FillRequiredSockets();
         NameAndBuy();
         Assert.Contains("Iron Guard", File.ReadAllText(_state));
@@ -154,7 +138,7 @@ public class BuildTests : IDisposable
 
         // The server forgets its accounts (restarted without a state file): the purchase fails with its code.
         _server.Stop();
-        StartServer(null);
+        _server = StartServer(_port, null);
         DataManager.User.SetCurrentBot(DataManager.User.GetBot(0));
         Application.LoadLevel("Build_Page");
         string screen = Play("show;tap MainPanel/Next;tap BuildReadyToPurchase/Buy");
@@ -211,8 +195,7 @@ public class BuildTests : IDisposable
     public void SaveImageWritesAPngAndPostReachesTheHall()
     {
         TestGame.BootToMenu();
-        Play("tap LoginButton;tap Register;tap NameButton;tap Done;type Age 12;type Password secret1;type Password2 secret1;tap NextButton;"
-            + "tap QuestionButton;drag Questions 0 190;tap Done;type Answer Rex;tap Agree;tap NextButton;tap Start");
+        Play(SignUp + ";tap Start");
         FillRequiredSockets();
         NameAndBuy();
         Assert.Contains("ShareBot/Save", Play("tap ShareButton"));

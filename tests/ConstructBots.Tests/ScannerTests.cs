@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static TestGame;
 
 /// <summary>
 /// The code scanner jobs from the main menu: ScannerPageController, the camera scanner's stand-in (the player's
@@ -19,13 +20,7 @@ public class ScannerTests : IDisposable
         TestGame.NewDataPath();
         _port = TestGame.FreePort();
         TestGame.UseServerPort(_port);
-        StartServer();
-    }
-
-    private void StartServer()
-    {
-        _server = new GameServer(_port, Path.Combine(EngineLoop.ResourcesPath, "strings_en_US.txt"), _state);
-        _server.Start();
+        _server = StartServer(_port, _state);
     }
 
     public void Dispose()
@@ -33,22 +28,12 @@ public class ScannerTests : IDisposable
         _server.Stop();
     }
 
-    private static string Play(string commands)
-    {
-        string screen = null;
-        foreach (string command in commands.Split(';'))
-        {
-            screen = Player.Run(command);
-        }
-        return screen;
-    }
 
     /// <summary>A scan needs a registered user: signs up with the suggested name, then opens the scanner page.</summary>
     private static string RegisterAndOpenScanner()
     {
         TestGame.BootToMenu();
-        Play("tap LoginButton;tap Register;tap NameButton;tap Done;type Age 12;type Password secret1;type Password2 secret1;tap NextButton;"
-            + "tap QuestionButton;drag Questions 0 190;tap Done;type Answer Rex;tap Agree;tap NextButton;tap Start");
+        Play(SignUp + ";tap Start");
         return Play("tap ScanButton");
     }
 
@@ -76,6 +61,7 @@ public class ScannerTests : IDisposable
         PartData[] parts = DataManager.User.GetUnusedParts();
         Assert.Equal(new[] { "b_back", "b_chest", "b_head" }, parts.Select(part => part.id).OrderBy(id => id));
         Assert.All(parts, part => Assert.True(part.isNew));
+        Assert.Contains("PartInfoView/New: \"NEW\"", Play("tap BuildButton;tap HeadSpot"));
     }
 
     [Fact]
@@ -101,7 +87,7 @@ public class ScannerTests : IDisposable
         Assert.Contains("ErrorWindow/Message: \"" + Errors.instance.GetErrorFromCode("501") + "\"", screen);
         Assert.Empty(DataManager.User.GetUnusedParts());
 
-        StartServer(); // the same accounts and codes, as the state file keeps them
+        _server = StartServer(_port, _state); // the same accounts and codes, as the state file keeps them
         Assert.Contains("PartPackPartsAdded", Play("tap ErrorWindow/Button;tap Yes"));
         Assert.Equal(3, DataManager.User.GetUnusedParts().Length);
     }

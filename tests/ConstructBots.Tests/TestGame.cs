@@ -52,6 +52,30 @@ public static class TestGame
         EngineLoop.ResourcesPath = copy;
     }
 
+    /// <summary>Signs up from the main menu with the suggested name and digits, password secret1 and answer Rex.</summary>
+    public const string SignUp = "tap LoginButton;tap Register;tap NameButton;tap Done;type Age 12;type Password secret1;type Password2 secret1;"
+        + "tap NextButton;tap QuestionButton;drag Questions 0 190;tap Done;type Answer Rex;tap Agree;tap NextButton";
+
+    /// <summary>The game server stand-in on the given port, with the strings of the Resources in use.</summary>
+    public static GameServer StartServer(int port, string stateFile)
+    {
+        GameServer server = new GameServer(port, Path.Combine(EngineLoop.ResourcesPath, "strings_en_US.txt"), stateFile);
+        server.Start();
+        return server;
+    }
+
+    /// <summary>Runs the player's commands, split at ';', as typed; returns the last screen. A refused command fails the test.</summary>
+    public static string Play(string commands)
+    {
+        string screen = null;
+        foreach (string command in commands.Split(';'))
+        {
+            screen = Player.Run(command);
+            Assert.False(screen.StartsWith("! "), command + " => " + screen);
+        }
+        return screen;
+    }
+
     /// <summary>Boots from build index 0 as the player does and plays on to the main menu.</summary>
     public static string BootToMenu()
     {
