@@ -146,7 +146,7 @@ public class BattleData
         // The JSON holds only the id and completed keys.
         Hashtable data = new Hashtable();
         data.Add("id", _id);
-        data.Add("completed", false);
+        data.Add("completed", _completed);
         return data;
     }
 

@@ -164,6 +164,7 @@ public class BattleTests : IDisposable
         Assert.Contains("Win: \"VICTORY\"", screen);
         Assert.Contains("BattleEnd/Bank: \"200300\"", screen);
         Assert.Equal(200300, DataManager.User.GetAvailableCoins());
+        Assert.Contains("\"completed\":true", DataManager.Instance.GetCurrentMission().battleData.EncodeAsJson());
     }
 
     [Fact]
