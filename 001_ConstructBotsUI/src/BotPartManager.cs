@@ -536,7 +536,8 @@ public class BotPartManager : MonoBehaviour
 	public void AddPart( PartData part )
 	{
 		Color partColor;
-		// A part with a null socketId is instantiated without being attached to any socket.
+		// A part with a null socketId is instantiated without being attached to any socket, and is
+		// worn under the empty socket id, as it is saved.
 		bool hasSocketID = (null == part.socketId)? false : true;
 		
 		Socket partSocket = hasSocketID ? GetSocket( part.socketId ) : null;
@@ -547,7 +548,7 @@ public class BotPartManager : MonoBehaviour
 			
 			GameObject partObj = AddPart( partSocket, partColor, part );
 			
-			AddPartToWorn( part.socketId, part, partObj );
+			AddPartToWorn( hasSocketID ? part.socketId : string.Empty, part, partObj );
 			
 			return;
 		}
@@ -573,7 +574,7 @@ public class BotPartManager : MonoBehaviour
 			AddPart( emptyObj.transform, partColor, child );
 		}
 		
-		AddPartToWorn( part.socketId, part, emptyObj );
+		AddPartToWorn( hasSocketID ? part.socketId : string.Empty, part, emptyObj );
 		
 		// Only compound chest parts trigger the logo, because the LogoSocket objects come from
 		// their children.
@@ -738,7 +739,10 @@ public class BotPartManager : MonoBehaviour
 	private static GameObject AddEmptyPart( Socket socket, PartData partData )
 	{
 		GameObject part = new GameObject();
-		socket.AddPart( part.transform, Socket.GetSocketType(partData.socketType), partData );
+		if( null != socket )
+		{
+			socket.AddPart( part.transform, Socket.GetSocketType(partData.socketType), partData );
+		}
 		// The holder is forced to unit scale so child parts keep their authored size.
 		part.transform.localScale = Vector3.one; // never want anything but scale of 1
 		return part;
