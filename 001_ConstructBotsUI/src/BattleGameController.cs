@@ -162,8 +162,8 @@ public class BattleGameController : PanelAbstract
         foreach (UISpriteAnimation animation in animationsToDelete)
         {
             _spriteAnimations.Remove(animation);
-            // This destroys only the animation object; its scaled parent stays.
-            Destroy(animation.gameObject);
+            // Destroying the scaled parent made in AddAnimation takes the animation object with it.
+            Destroy(animation.transform.parent.gameObject);
         }
     }
     
