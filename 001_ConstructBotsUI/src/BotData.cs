@@ -168,7 +168,10 @@ public class BotData
 	/// </summary>
 	public void RemoveDeadParts()
 	{
-		_attachedParts.RemoveAll(delegate(PartData part) { return part.Health < 0; });
+		if(_attachedParts.RemoveAll(delegate(PartData part) { return part.Health < 0; }) > 0)
+		{
+			_isDirty=true;
+		}
 	}
 
 	/// <summary>
