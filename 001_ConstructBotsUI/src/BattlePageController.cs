@@ -210,8 +210,7 @@ public class BattlePageController : MonoBehaviour {
 		
 		panel.localScale = ls;
 		panel.localPosition = lp;
-		// This sets the world rotation rather than the local one, unlike the two lines above.
-		panel.rotation = lr;
+		panel.localRotation = lr;
 		
         ApplyPanelSpecificInitsAndEventHandlers(panelAbstract);
         panelAbstract.PanelStateChangeEvent += HandlePanelStateChangeEvent;
@@ -468,6 +467,7 @@ public class BattlePageController : MonoBehaviour {
     {
         ServerHandler serverHandler = ServerHandler.instance;
         serverHandler.onSuccess -= HandleBattleResult2Success;
+        serverHandler.onError -= HandleBattleResult2Error;
         serverHandler.onError -= OnServerError;
         serverHandler.onSuccess -= OnServerSuccess;
     }
