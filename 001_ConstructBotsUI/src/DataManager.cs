@@ -241,6 +241,8 @@ public class DataManager : MonoBehaviour
         // loaded.
         FileUtility.Delete(JSON_BOTS);
         FileUtility.Delete(JSON_OFFLINE);
+        // Else LoadUserData would save the old offline flags again before LoadOfflineData reads them.
+        _offlineData = null;
 
         LoadMissions();
         LoadUserData();

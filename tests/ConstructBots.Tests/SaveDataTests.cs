@@ -29,4 +29,18 @@ public class SaveDataTests
         Assert.Equal(0.5f, loaded.GetUnusedParts()[0].Health);
         Assert.Equal(2, DataManager.Instance.GetMissionData(0).GetBattle(1).Wins);
     }
+
+    [Fact]
+    public void ClearingTheUserDropsQueuedOfflineChanges()
+    {
+        TestGame.NewDataPath();
+        TestGame.StartDataManager();
+        DataManager.Instance.offlineDataExists = true;
+        DataManager.Instance.SaveUserData();
+
+        DataManager.Instance.ClearUserData();
+        Assert.False(DataManager.Instance.offlineDataExists);
+        TestGame.StartDataManager();
+        Assert.False(DataManager.Instance.offlineDataExists);
+    }
 }
