@@ -94,6 +94,7 @@ public class ServerHandler : MonoBehaviour
 	private const string SERVERURL_CHECKUSERNAME = "ServerURL.CheckUserName";
 
 	private bool _canceled;
+	private WWW _www;
 
 	private EncryptionUtil crypto;
 	
@@ -531,7 +532,10 @@ public class ServerHandler : MonoBehaviour
 	
 	private void OnDestroy()
 	{
-		_instance = null;
+		if( _instance == this )
+		{
+			_instance = null;
+		}
 	}
 	
 	public void SaveImage( int user_id, byte[] imageData )
@@ -554,9 +558,9 @@ public class ServerHandler : MonoBehaviour
 #region Utilities	
 
 	/// <summary>
-	/// Clears busy at once so new calls can start, and a reply already in flight is then dropped.
-	/// The flag resets after that reply, so a cancel with nothing pending still drops the next
-	/// reply.
+	/// Clears busy at once so new calls can start, and a reply already in flight is then dropped,
+	/// also when a new request has started meanwhile. The next request clears the flag, so a cancel
+	/// with nothing pending drops nothing.
 	/// </summary>
 	public void Cancel()
 	{
@@ -638,8 +642,10 @@ public class ServerHandler : MonoBehaviour
 				
 					resultHash.Add( KEY_ERROR_CODE, -1 );
 					resultHash.Add( KEY_ERROR_MESSAGE, "Action cannot be completed. No longer connected to the server." );
-				    // Not null-checked, so this throws when no one listens on onError.
-				    onError( resultHash );	
+					if( onError != null )
+					{
+						onError( resultHash );
+					}
 					
 					break;
 				case CallType.PurchaseBot:
@@ -694,6 +700,8 @@ public class ServerHandler : MonoBehaviour
 					break;
 				case CallType.BattleUpdate2:
 
+					DataManager.Instance.offlineDataExists = true;
+					
 					if( onSuccess != null )
 					{	
 						onSuccess( resultHash );							
@@ -747,8 +755,17 @@ public class ServerHandler : MonoBehaviour
 		
 		string fullUrl = string.Format( "{0}{1}", Localization.instance.Get(SERVERURL_BASEURL), _url );
 		WWW www = new WWW(fullUrl, form);
+		_www = www;
+		_canceled = false;
 		
 		yield return www;
+		
+		// The reply to a request that a newer one replaced after Cancel is dropped here, so busy
+		// and the reply belong to the newer one.
+		if( www != _www )
+		{
+			yield break;
+		}
 		
 		// Busy is cleared before the callbacks run, so a handler can start the next request, as
 		// Register and Login do below.
@@ -763,7 +780,10 @@ public class ServerHandler : MonoBehaviour
 			print("error: " + www.error);
 			genericHash.Add( KEY_ERROR_MESSAGE, www.error );
 			
-			onError( genericHash );			
+			if( onError != null )
+			{
+				onError( genericHash );
+			}
 			
 			yield break;
 		}
