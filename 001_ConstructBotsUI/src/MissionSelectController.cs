@@ -44,8 +44,8 @@ public class MissionSelectController : MonoBehaviour {
 	}
 
     private IEnumerator InitOnReady() {
-        // Waits only a single frame when data is not ready; it does not loop until ready.
-        if (!DataManager.GetIsReady()) yield return null;
+        // Waits frame by frame until the data is ready.
+        while (!DataManager.GetIsReady()) yield return null;
 
         //play bg audio
         AudioMananger.PlayLoop(_bgAudio);
@@ -258,9 +258,7 @@ public class MissionSelectController : MonoBehaviour {
 
         instance.localScale = localScale;
         instance.localPosition= localPosition;
-        // Sets world rotation from the saved local value, so the result only matches the prefab
-        // when the parent is unrotated.
-        instance.rotation = localRotation;
+        instance.localRotation = localRotation;
 
         ApplyPanelSpecificInitsAndEventHandlers(panel);
 
