@@ -75,7 +75,7 @@ public class PanelNotification : PanelAbstract {
 
         instance.transform.localScale = localScale;
         instance.transform.localPosition = localPosition;
-        instance.transform.rotation = localRotation;
+        instance.transform.localRotation = localRotation;
 
         return panel;
     }

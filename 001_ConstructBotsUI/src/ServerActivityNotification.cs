@@ -72,7 +72,7 @@ public class ServerActivityNotification : PanelAbstract {
 		
 		instance.transform.localScale = originalScale;	
 		instance.transform.localPosition = originalLocalPos;
-		instance.transform.rotation = originalRot;
+		instance.transform.localRotation = originalRot;
 		
 		return sanObj;
 	}
