@@ -9,6 +9,7 @@ public class DownloadObbExample : MonoBehaviour
 {
 	public Texture2D background;
 	private bool _deviceSupported;
+	private bool _levelLoading;
 	
 	void Start()
 	{
@@ -24,7 +25,8 @@ public class DownloadObbExample : MonoBehaviour
 	{
 		GUI.DrawTexture(new Rect(0,0,Screen.width,Screen.height), background, ScaleMode.ScaleAndCrop);
 
-		if(!_deviceSupported){ return ; }
+		if(!_deviceSupported || _levelLoading){ return ; }
+		_levelLoading = true;
 		Application.LoadLevel(1);
 	}
 }
