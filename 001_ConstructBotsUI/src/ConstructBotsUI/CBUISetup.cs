@@ -88,9 +88,12 @@ namespace ConstructBotsUI
 		{
 			if (UpdateLanguageFromOverride)
 			{
-				// The flag is cleared first, so one request causes one reload.
+				// The flag is cleared first, so one request causes one reload. As in Start, an empty
+				// override keeps the device code.
 				UpdateLanguageFromOverride = false;
-				CurrentLocale = LanguageSorter.instance.GetVirtualLocale(LanguageCodeOverride, LocaleCodeOverride);
+				string language = (LanguageCodeOverride.Length > 0) ? LanguageCodeOverride : LocalePlugin.LocaleWrapper.GetLanguageCode();
+				string locale = (LocaleCodeOverride.Length > 0) ? LocaleCodeOverride : LocalePlugin.LocaleWrapper.GetLocaleCode();
+				CurrentLocale = LanguageSorter.instance.GetVirtualLocale(language, locale);
 				SetLocale(CurrentLocale);
 			}
 		}
