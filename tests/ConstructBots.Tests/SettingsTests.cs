@@ -1,5 +1,7 @@
 using System;
 using System.Collections;
+using System.IO;
+using System.Reflection;
 using ConstructBotsUI;
 using UnityEngine;
 using Xunit;
@@ -76,5 +78,24 @@ public class SettingsTests
             EngineLoop.RunUntilIdle();
         }
         Assert.DoesNotContain("VideoGallery/", Player.Run("tap VideoGallery/BackButton"));
+    }
+
+    [Fact]
+    public void AVideoListEndingInANewlineStillFillsTheGallery()
+    {
+        string shipped = EngineLoop.ResourcesPath;
+        TestGame.UseServerPort(TestGame.FreePort());
+        File.AppendAllText(Path.Combine(EngineLoop.ResourcesPath, "en_US", "VideoData.txt"), "\n");
+        typeof(VideoGalleryController).GetField("_data", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        try
+        {
+            TestGame.BootToMenu();
+            Player.Run("tap VideoButton");
+            Assert.Equal(PrefabList.instance.VideoData.text.Trim().Split('\n').Length, Player.Find("VideoGallery/Grid").transform.childCount);
+        }
+        finally
+        {
+            EngineLoop.ResourcesPath = shipped;
+        }
     }
 }

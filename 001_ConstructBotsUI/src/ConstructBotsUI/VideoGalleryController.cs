@@ -65,11 +65,14 @@ namespace ConstructBotsUI
 		{
 			_data = new List<VideoData>();
 			
-			// Splits on '\n' only; a trailing newline yields an empty last line, which still
-			// becomes an entry.
+			// Splits on '\n' only; empty lines, such as the one after a trailing newline, are skipped.
 			string[] lines = PrefabList.instance.VideoData.text.Split("\n"[0]);
 			foreach (string l in lines) 
 			{
+				if(l.Trim() == string.Empty)
+				{
+					continue;
+				}
 				VideoData vd = new VideoData(l); 
 				_data.Add(vd);
 			}		
