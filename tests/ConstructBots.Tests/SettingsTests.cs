@@ -81,6 +81,16 @@ public class SettingsTests
     }
 
     [Fact]
+    public void ClosingASecondGalleryLeavesTheFirstOnePlaying()
+    {
+        TestGame.BootToMenu();
+        Player.Run("tap VideoButton");
+        Player.Run("tap VideoButton");
+        Player.Run("tap VideoGallery/BackButton#2");
+        Assert.StartsWith("PlayFullScreenMovie: ", TestGame.Output(() => Assert.Null(Player.Tap("PlayButton#1"))));
+    }
+
+    [Fact]
     public void AVideoListEndingInANewlineStillFillsTheGallery()
     {
         string shipped = EngineLoop.ResourcesPath;

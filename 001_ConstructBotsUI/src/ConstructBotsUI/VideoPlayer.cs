@@ -40,7 +40,10 @@ namespace ConstructBotsUI
 		public void OnDestroy()
 		{
 			StopAllCoroutines();
-			_instance = null;
+			if (_instance == this)
+			{
+				_instance = null;
+			}
 		}
 
 		private IEnumerator TrackAndPlayVideo(string fileName) {
