@@ -31,7 +31,7 @@ namespace ConstructBotsUI
 			}
 		}
 
-		public void PlayVideo(string resourcePath) { StartCoroutine(TrackAndPlayVideo(resourcePath)); }
+		public void PlayVideo(string resourcePath) { StartCoroutine("TrackAndPlayVideo", resourcePath); }
 		public void StopVideo() { StopCoroutine("TrackAndPlayVideo"); dispatchEvent(VideoEvents.Stop); }
 
 		/// <summary>
