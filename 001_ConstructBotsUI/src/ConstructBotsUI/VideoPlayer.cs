@@ -58,7 +58,7 @@ namespace ConstructBotsUI
 			Handheld.PlayFullScreenMovie(fileName, Color.black, FullScreenMovieControlMode.CancelOnInput);
 			yield return new WaitForSeconds(1.0f);
 			float endTime = Time.realtimeSinceStartup - startTime;
-			TrackingUtilWrapper.trackInteraction(TrackingUtilWrapper.LINKID_VIDEO_STOP, TrackingUtilWrapper.SECTION_INTRO_VIDEO, fileName, endTime.ToString());
+			TrackingUtilWrapper.trackInteraction(TrackingUtilWrapper.LINKID_VIDEO_STOP, TrackingUtilWrapper.SECTION_VIDEO_GALLERY, fileName, endTime.ToString());
 			dispatchEvent(VideoEvents.Stop);
 		}
 		
