@@ -226,7 +226,7 @@ public class ScannerPageController : MonoBehaviour {
 		TextAsset asset = AssetManager.Instance.LoadText(PARTPACKPATH);   
 		Hashtable ppJson = MiniJSON.JsonDecode(asset.text) as Hashtable;
 		Hashtable serverIds = (Hashtable)ppJson[KEY_SERVERIDS];
-		string ppDataKey = (string)serverIds[_serverId];
+		string ppDataKey = (string)serverIds[_serverId.ToUpper()];
 		
 		Hashtable ppHash = (Hashtable)ppJson[KEY_PARTPACKS];
 		
@@ -291,7 +291,7 @@ public class ScannerPageController : MonoBehaviour {
 		_serverId = type;
         print("codeType: " + type);
         
-		// Upper-cased for the file lookup, while the raw type is kept for GetPartsForPack.
+		// Upper-cased for the file lookup; GetPartsForPack upper-cases the stored type the same way.
 		ShowPartPacks(type.ToUpper());	
 	}
 }
