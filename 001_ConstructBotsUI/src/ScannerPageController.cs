@@ -246,6 +246,7 @@ public class ScannerPageController : MonoBehaviour {
 	
 	void ShowScanner(){
 		_scanWrapper.onScan += OnScan;
+		_scanWrapper.StopScan();
 		_scanWrapper.StartScan();
 	}
 	

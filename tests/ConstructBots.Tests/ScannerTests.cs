@@ -74,6 +74,9 @@ public class ScannerTests : IDisposable
         screen = Play("tap ErrorWindow/Button;tap Scan;scan");
         Assert.Contains("button   ScannerIntro/Scan", screen);
         Assert.DoesNotContain("ErrorWindow", screen);
+        Play("tap Scan");
+        ScanWrapper scanner = (ScanWrapper)UnityEngine.Object.FindObjectOfType(typeof(ScanWrapper));
+        Assert.Single(scanner.gameObject.GetComponents<EasyCodeScannerPlugin>(), plugin => !plugin.Paused);
     }
 
     [Fact]
