@@ -49,6 +49,7 @@ public class EasyCodeScannerPlugin : MonoBehaviour, IScanPlugin
 
 	public void StartPlugin(int millisecondsBetweenScans = 50, int requestedCameraWidth = DEFAULT_CAMERA_WIDTH, int requestedCameraHeight = DEFAULT_CAMERA_HEIGHT)
 	{
+		_millisecondsBetweenScans = millisecondsBetweenScans;
 		// The handlers are attached before the scanner launches, so its first messages reach this
 		// object.
 		EasyCodeScanner.Initialize();
