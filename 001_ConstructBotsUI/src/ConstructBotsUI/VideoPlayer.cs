@@ -31,7 +31,7 @@ namespace ConstructBotsUI
 			}
 		}
 
-		public void PlayVideo(string resourcePath) { StartCoroutine(TrackAndPlayVideo(resourcePath)); }
+		public void PlayVideo(string resourcePath) { StartCoroutine("TrackAndPlayVideo", resourcePath); }
 		public void StopVideo() { StopCoroutine("TrackAndPlayVideo"); dispatchEvent(VideoEvents.Stop); }
 
 		/// <summary>
@@ -40,7 +40,10 @@ namespace ConstructBotsUI
 		public void OnDestroy()
 		{
 			StopAllCoroutines();
-			_instance = null;
+			if (_instance == this)
+			{
+				_instance = null;
+			}
 		}
 
 		private IEnumerator TrackAndPlayVideo(string fileName) {
@@ -55,7 +58,7 @@ namespace ConstructBotsUI
 			Handheld.PlayFullScreenMovie(fileName, Color.black, FullScreenMovieControlMode.CancelOnInput);
 			yield return new WaitForSeconds(1.0f);
 			float endTime = Time.realtimeSinceStartup - startTime;
-			TrackingUtilWrapper.trackInteraction(TrackingUtilWrapper.LINKID_VIDEO_STOP, TrackingUtilWrapper.SECTION_INTRO_VIDEO, fileName, endTime.ToString());
+			TrackingUtilWrapper.trackInteraction(TrackingUtilWrapper.LINKID_VIDEO_STOP, TrackingUtilWrapper.SECTION_VIDEO_GALLERY, fileName, endTime.ToString());
 			dispatchEvent(VideoEvents.Stop);
 		}
 		
