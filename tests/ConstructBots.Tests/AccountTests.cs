@@ -113,6 +113,8 @@ public class AccountTests : IDisposable
         NewDevice();
         string screen = Play("tap LoginButton;tap Forgot;" + PickSteelRocket + ";type Digits 6515;tap NextButton");
         Assert.Contains("ForgotPasswordSecurity", screen);
+        // Back returns to the name form, whose Next asks the server again.
+        Assert.DoesNotContain(Localization.Localize("Error.InvalidSecurityAnswer"), Play("tap BackButton;tap NextButton"));
         screen = Play("type Answer Blue;tap NextButton");
         Assert.Contains("That answer is not right.", screen);
         screen = Play("tap ErrorWindow/Button;type Answer rex;tap NextButton");

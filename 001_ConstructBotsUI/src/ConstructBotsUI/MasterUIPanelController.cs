@@ -95,6 +95,8 @@ namespace ConstructBotsUI
 			instance.onSuccess -= CompleteLogin;
 			instance.onSuccess -= ContinueForgotPassword;
 			instance.onSuccess -= ConfirmForgotPassword;
+			instance.onError -= OnNameAvailableError;
+			instance.onSuccess -= OnNameAvailableSuccess;
 		}
 		
 		private void HandleServerError(Hashtable hash)
@@ -504,9 +506,16 @@ namespace ConstructBotsUI
 			{
 				RegisterController component = _previousPanel.GetComponent<RegisterController>();
 				RegisterForm2Controller component2 = _currentPanel.GetComponent<RegisterForm2Controller>();
-				component2.onComplete -= SendRegistrationToServer;
-				component2.onViewUserAgreement -= ShowUserAgreement;
-				component.onComplete += ContinueRegistration;
+				if (component2 != null)
+				{
+					component2.onComplete -= SendRegistrationToServer;
+					component2.onViewUserAgreement -= ShowUserAgreement;
+					component.onComplete += ContinueRegistration;
+				}
+				else
+				{
+					_currentPanel.GetComponent<ForgotPasswordSecurityController>().onComplete -= AttemptForgotPassword;
+				}
 				_nextPanel = _currentPanel;
 				_currentPanel = _previousPanel;
 				_previousPanel = null;
