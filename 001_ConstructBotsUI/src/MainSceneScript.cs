@@ -338,6 +338,12 @@ public class MainSceneScript : MonoBehaviour
 
     private void DisplayCurrentAd()
 	{
+		// Until an ad callback has run there is no ad to show.
+		if (_adData == null)
+		{
+			return;
+		}
+
 		// Display window
 		GameObject panel = PanelUtil.instance.instantiateAndScalePanel(adPrefab, panelParent);
         // Layer 8 matches the other panels opened from this menu.
@@ -345,7 +351,6 @@ public class MainSceneScript : MonoBehaviour
 
 		// Init ad data
 		AdController controller = panel.GetComponent<AdController>();
-		// If neither ad callback has run yet, _adData is null and this throws.
 		controller.LoadAd(_adData[KEY_AD_IMAGE_LG] as string, _adData[KEY_AD_URL] as string);
 	}
 
@@ -476,10 +481,10 @@ public class MainSceneScript : MonoBehaviour
         loginLabel.gameObject.SetActive(loggedIn);
         if (loggedIn)
         {
-            // Expects a name of at least three space-separated words, for example "Ann Lee Smith"
-            // becomes "Ann" over "Lee Smith"; fewer words throws an IndexOutOfRangeException.
+            // The first word over the next two, for example "Ann Lee Smith" becomes "Ann" over
+            // "Lee Smith" and "RedBot 0042" becomes "RedBot" over "0042".
             string[] nameParts = userName.Split(' ');
-            loginLabel.text = string.Format("{0}\n{1} {2}", nameParts[0], nameParts[1], nameParts[2]);
+            loginLabel.text = string.Format("{0}\n{1}", nameParts[0], string.Join(" ", nameParts, 1, Math.Min(2, nameParts.Length - 1)));
         }
     }
 }

@@ -99,4 +99,29 @@ public class BootTests
         Assert.Contains("\"Please enter 4 digits.\"", screen);
         Assert.DoesNotContain("Please enter 4 digits.", Player.Run("tap ErrorWindow/Button"));
     }
+
+    [Fact]
+    public void SavedUserWithATwoWordNameShowsInTheLoginLabel()
+    {
+        TestGame.BootToMenu();
+        DataManager.User.UserName = "RedBot 0042";
+        DataManager.Instance.SaveUserData();
+        Assert.Contains("LoginLabel: \"RedBot\\n0042\"", TestGame.BootToMenu());
+    }
+
+    [Fact]
+    public void AdSpaceTappedBeforeTheAdArrivesOpensNothingUntilItHas()
+    {
+        EngineLoop.Reset();
+        Application.LoadLevel(0);
+        while (Application.loadedLevelName != "MainMenu_Page")
+        {
+            EngineLoop.Frame();
+        }
+        EngineLoop.Frame();
+        Assert.Null(Player.Tap("AdSpaceButton"));
+        Assert.DoesNotContain("Ad/Bar", Player.Show());
+        EngineLoop.RunUntilIdle();
+        Assert.Contains("button   Ad/Picture", Player.Run("tap AdSpaceButton"));
+    }
 }
