@@ -124,4 +124,13 @@ public class BootTests
         EngineLoop.RunUntilIdle();
         Assert.Contains("button   Ad/Picture", Player.Run("tap AdSpaceButton"));
     }
+
+    [Fact]
+    public void QuestionsFileEndingInANewLineStillLoadsTheQuestionsAndTheErrors()
+    {
+        File.AppendAllText(Path.Combine(EngineLoop.ResourcesPath, "en_US", "Questions.txt"), "\n");
+        TestGame.BootToMenu();
+        Assert.Equal(5, ConstructBotsUI.Questions.instance.GetQuestions().Count);
+        Assert.Equal("You are offline. Connect to the internet and try again.", Errors.instance.GetErrorFromCode("-1"));
+    }
 }

@@ -46,11 +46,15 @@ namespace ConstructBotsUI
 			// Replaced on each read; null until the first call.
 			_questions = new List<QuestionData>();
 			
-			// One JSON object per line, e.g. {"id":3,"text":"..."}. An empty or bad line makes the
-			// decode null and the parse throws.
+			// One JSON object per line, e.g. {"id":3,"text":"..."}. Blank lines are skipped; a bad
+			// line makes the decode null and the parse throws.
 			string[] lines = content.text.Split("\n"[0]);
 			foreach (string json in lines) 
 			{
+				if (json.Trim().Length == 0)
+				{
+					continue;
+				}
 				Hashtable jsonDict = MiniJSON.JsonDecode (json) as Hashtable;
 				QuestionData data = new QuestionData(int.Parse(jsonDict [ID].ToString()), jsonDict [TEXT] as string); 
 				_questions.Add(data);
