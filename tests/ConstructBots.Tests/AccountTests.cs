@@ -47,7 +47,7 @@ public class AccountTests : IDisposable
     public void RegisterShowsTheAccountAndSavesItOnTheDevice()
     {
         string screen = Register();
-        Assert.Contains("UsernameLabel: \"Steel Rocket 6515\"", screen);
+        Assert.Contains("UsernameLabel: \"Steel Rocket 7525\"", screen);
         Assert.Contains("PasswordLabel: \"secret1\"", screen);
         screen = Play("tap SaveImage;tap Start");
         Assert.DoesNotContain("RegisterConfirmation", screen);
@@ -55,7 +55,7 @@ public class AccountTests : IDisposable
         Assert.Single(Directory.GetFiles(Path.Combine(Environment.GetEnvironmentVariable("CB_DATA_PATH"), "Gallery")));
 
         TestGame.BootToMenu();
-        Assert.Equal("Steel Rocket 6515", DataManager.User.UserName);
+        Assert.Equal("Steel Rocket 7525", DataManager.User.UserName);
         Assert.True(DataManager.User.IsRegistered);
     }
 
@@ -77,10 +77,10 @@ public class AccountTests : IDisposable
         TestGame.NewDataPath();
         TestGame.BootToMenu();
         string screen = Play("tap LoginButton;tap Register;tap NameButton;tap Done;type Age 12;type Password secret1;type Password2 secret1;tap NextButton");
-        Assert.Contains("Option2/Label: \"Steel Rocket 8737\"", screen);
+        Assert.Contains("Option2/Label: \"Steel Rocket 9747\"", screen);
         Assert.Contains("RegisterForm", Play("tap TryAgain"));
         screen = Play("tap NextButton;tap Option2;tap Submit");
-        Assert.Contains("Digits: \"8737\"", screen);
+        Assert.Contains("Digits: \"9747\"", screen);
         Assert.Contains("RegisterForm2", screen);
     }
 
@@ -89,12 +89,12 @@ public class AccountTests : IDisposable
     {
         Register();
         NewDevice();
-        string screen = Play("tap LoginButton;" + PickSteelRocket + ";type Digits 6515;type Password wrong1;tap Login");
+        string screen = Play("tap LoginButton;" + PickSteelRocket + ";type Digits 7525;type Password wrong1;tap Login");
         Assert.Contains("Error 100: Wrong password.", screen);
         screen = Play("tap ErrorWindow/Button;type Password secret1;tap Login");
-        Assert.Contains("LoginLabel: \"Steel\\nRocket 6515\"", screen);
+        Assert.Contains("LoginLabel: \"Steel\\nRocket 7525\"", screen);
         Assert.Contains("button   LogoutButton", screen);
-        Assert.Equal("Steel Rocket 6515", DataManager.User.UserName);
+        Assert.Equal("Steel Rocket 7525", DataManager.User.UserName);
     }
 
     [Fact]
@@ -111,7 +111,7 @@ public class AccountTests : IDisposable
     {
         Register();
         NewDevice();
-        string screen = Play("tap LoginButton;tap Forgot;" + PickSteelRocket + ";type Digits 6515;tap NextButton");
+        string screen = Play("tap LoginButton;tap Forgot;" + PickSteelRocket + ";type Digits 7525;tap NextButton");
         Assert.Contains("ForgotPasswordSecurity", screen);
         // Back returns to the name form, whose Next asks the server again.
         Assert.DoesNotContain(Localization.Localize("Error.InvalidSecurityAnswer"), Play("tap BackButton;tap NextButton"));
@@ -148,7 +148,7 @@ public class AccountTests : IDisposable
     {
         Environment.SetEnvironmentVariable("CB_OFFLINE", "1");
         TestGame.BootToMenu();
-        string screen = Play("tap ScanButton;" + PickSteelRocket + ";type Digits 6515;type Password secret1;tap Login");
+        string screen = Play("tap ScanButton;" + PickSteelRocket + ";type Digits 7525;type Password secret1;tap Login");
         Assert.Contains("Error -1: " + Errors.instance.GetErrorFromCode("-1"), screen);
     }
 

@@ -47,11 +47,11 @@ namespace ConstructBotsUI
 			EventDelegateHelper edh = _buttonShowNamePicker.gameObject.AddComponent<EventDelegateHelper>();
 			edh.onClick += ShowNamePicker;
 			
-			// The upper bound of Random.Range for ints is exclusive, so each digit is 0 to 8.
-			int d1 = Random.Range(0,9);
-			int d2 = Random.Range(0,9);
-			int d3 = Random.Range(0,9);
-			int d4 = Random.Range(0,9);
+			// The upper bound of Random.Range for ints is exclusive, so each digit is 0 to 9.
+			int d1 = Random.Range(0,10);
+			int d2 = Random.Range(0,10);
+			int d3 = Random.Range(0,10);
+			int d4 = Random.Range(0,10);
 			string final = string.Format("{0}{1}{2}{3}", d1, d2, d3, d4);
 			
 			_digits.text = final;
