@@ -61,6 +61,7 @@ namespace ConstructBotsUI {
 		}
 
 		void OnScreenshotTaken(GameObject gObj) {
+			ScreenshotTaker.instance.onScreenshotTaken -= OnScreenshotTaken;
 			if(null != _notifyPanel)
 				_notifyPanel.Hide();
 		}

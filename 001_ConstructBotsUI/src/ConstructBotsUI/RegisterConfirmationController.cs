@@ -66,8 +66,7 @@ namespace ConstructBotsUI
 			// until the screenshot callback hides it.
 			showImageSavedPanel(-1);
 			
-			// Subscribes again on every click and never unsubscribes, so repeated clicks add extra
-			// handlers.
+			// Subscribes again on every click; each handler removes itself once the shot is taken.
 			ScreenshotTaker.instance.onScreenshotTaken += OnScreenshotTaken;
 			ScreenshotTaker.instance.TakeScreenshot();
 		}
@@ -82,6 +81,7 @@ namespace ConstructBotsUI
 
 		void OnScreenshotTaken( GameObject gObj )
 		{
+			ScreenshotTaker.instance.onScreenshotTaken -= OnScreenshotTaken;
 			if(_notifyPanel != null)
 			{
 				_notifyPanel.Hide();
