@@ -62,13 +62,13 @@ namespace ConstructBotsUI
 		
 		public void OnDestroy()
 		{
-			EventDelegateHelper eventDelegateHelper = _buttonLogin.gameObject.AddComponent<EventDelegateHelper>();
+			EventDelegateHelper eventDelegateHelper = _buttonLogin.gameObject.GetComponent<EventDelegateHelper>();
 			eventDelegateHelper.onClick = (EventDelegateHelper.ClickHandler)Delegate.Remove(eventDelegateHelper.onClick, new EventDelegateHelper.ClickHandler(Forward));
-			eventDelegateHelper = _buttonRegister.gameObject.AddComponent<EventDelegateHelper>();
+			eventDelegateHelper = _buttonRegister.gameObject.GetComponent<EventDelegateHelper>();
 			eventDelegateHelper.onClick = (EventDelegateHelper.ClickHandler)Delegate.Remove(eventDelegateHelper.onClick, new EventDelegateHelper.ClickHandler(registerClicked));
-			eventDelegateHelper = _buttonForgot.gameObject.AddComponent<EventDelegateHelper>();
+			eventDelegateHelper = _buttonForgot.gameObject.GetComponent<EventDelegateHelper>();
 			eventDelegateHelper.onClick = (EventDelegateHelper.ClickHandler)Delegate.Remove(eventDelegateHelper.onClick, new EventDelegateHelper.ClickHandler(forgotClicked));
-            eventDelegateHelper = _buttonShowNamePicker.gameObject.AddComponent<EventDelegateHelper>();
+            eventDelegateHelper = _buttonShowNamePicker.gameObject.GetComponent<EventDelegateHelper>();
             eventDelegateHelper.onClick = (EventDelegateHelper.ClickHandler)Delegate.Remove(eventDelegateHelper.onClick, new EventDelegateHelper.ClickHandler(showNamePicker));
 		}
 		
