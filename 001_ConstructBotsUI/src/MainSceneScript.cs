@@ -198,6 +198,7 @@ public class MainSceneScript : MonoBehaviour
 		
 		_adTexture.mainTexture = www.texture;
 		_adTexture.MakePixelPerfect();
+		www.Dispose();
 	}
 	
     private void DisableButton(GameObject btn)
@@ -399,12 +400,14 @@ public class MainSceneScript : MonoBehaviour
     {
         DisableButton(buildButton);
         DisableButton(galleryButton);
+        DisableButton(battleButton);
         DisableButton(scanButton);
         DisableButton(loginButton);
         DisableButton(logoutButton);
         DisableButton(checkConnectionButton);
         DisableButton(settingsButton);
         DisableButton(videoButton);
+        DisableButton(adSpaceButton);
     }
 
     private void Login()
