@@ -127,16 +127,17 @@ public class BuildBotSceneScript : MonoBehaviour
                 case States.ChooseName:
 					// Only a move to a state other than EditBot records the name. It is sent as
 					// its first and second space-separated words, so "Iron Max" gives "Iron" and
-					// "Max".
+					// "Max", and a name of one word (or none yet) sends an empty second word.
 					if(state == States.EditBot) { 
 						// do nothing. For name tracking below, if we are going back to free build don't track yet
 					} else {
 						// track name, either from back button or from next button
 						char[] separators = {' '};
+						string[] words = DataManager.User.GetCurrentBot().Name.Split(separators);
 						TrackingUtilWrapper.trackInteraction(TrackingUtilWrapper.LINKID_NAME,
 															 TrackingUtilWrapper.SECTION_BUILD,
-															 DataManager.User.GetCurrentBot().Name.Split(separators)[0],
-															 DataManager.User.GetCurrentBot().Name.Split(separators)[1]);
+															 words[0],
+															 words.Length > 1 ? words[1] : string.Empty);
 					}
                     break;
             }

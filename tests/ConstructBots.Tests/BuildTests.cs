@@ -86,6 +86,17 @@ public class BuildTests : IDisposable
     }
 
     [Fact]
+    public void BackFromTheNameStepBeforeANameIsPickedReturnsToTheFactionStep()
+    {
+        TestGame.BootToMenu();
+        FillRequiredSockets();
+        Play("tap MainPanel/Next;tap Autobot;tap MainPanel/Next");
+        string screen = Play("tap MainPanel/Back");
+        Assert.DoesNotContain("BuildNamePicker", screen);
+        Assert.Contains("Autobot", screen);
+    }
+
+    [Fact]
     public void AFitPlaysAPoseNowAndThenAndTheHotspotsComeBackAfterIt()
     {
         TestGame.BootToMenu();
