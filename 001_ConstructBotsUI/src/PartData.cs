@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections;
+using System.Globalization;
 /// <summary>
 /// One part definition read from XML. It holds stats (armor, attack, speed), RGBA colour,
 /// placement, thumbnail transform and optional child parts. With no stats or colour node, those
@@ -34,7 +35,7 @@ public class PartData
 		string pParent = description.GetValue("@socket_type");
 		string pId = description.GetValue("@id");
 		// A missing health attribute means full health, 1.0. Any other value must be a float.
-		float health = description.GetValue("@health")==null ? 1.0f : float.Parse(description.GetValue("@health"));
+		float health = description.GetValue("@health")==null ? 1.0f : float.Parse(description.GetValue("@health"), CultureInfo.InvariantCulture);
         Init(description, pSet, pParent, pId, string.Empty, health);
     }
 
@@ -43,7 +44,7 @@ public class PartData
 		string pSet = description.GetValue("@set");
 		string pParent = description.GetValue("@socket_type");
 		string pId = description.GetValue("@id");
-		float health = description.GetValue("@health")==null ? 1.0f : float.Parse(description.GetValue("@health"));
+		float health = description.GetValue("@health")==null ? 1.0f : float.Parse(description.GetValue("@health"), CultureInfo.InvariantCulture);
 		Init(description, pSet, pParent, pId, socket_id, health);
 		Color col = NGUIMath.IntToColor(color);
 		_color[0] = col.r;
@@ -57,7 +58,7 @@ public class PartData
 		string pSet = description.GetValue("@set");
 		string pParent = description.GetValue("@socket_type");
 		string pId = description.GetValue("@id");
-		float health = description.GetValue("@health")==null ? 1.0f : float.Parse(description.GetValue("@health"));
+		float health = description.GetValue("@health")==null ? 1.0f : float.Parse(description.GetValue("@health"), CultureInfo.InvariantCulture);
 		Init(description, pSet, pParent, pId, socket_id, health);
     }
 
@@ -243,13 +244,13 @@ public class PartData
             XMLNode locNode = thumbNode.GetNode("loc>0");
             // Once a thumb node exists, its loc, rot and scale children are all required, along
             // with x, y and z on each.
-            _thumbLoc = new Vector3(float.Parse(locNode.GetValue("@x")), float.Parse(locNode.GetValue("@y")), float.Parse(locNode.GetValue("@z")));
+            _thumbLoc = new Vector3(float.Parse(locNode.GetValue("@x"), CultureInfo.InvariantCulture), float.Parse(locNode.GetValue("@y"), CultureInfo.InvariantCulture), float.Parse(locNode.GetValue("@z"), CultureInfo.InvariantCulture));
             //rot
             XMLNode rotNode = thumbNode.GetNode("rot>0");
-            _thumbRot = new Vector3(float.Parse(rotNode.GetValue("@x")), float.Parse(rotNode.GetValue("@y")), float.Parse(rotNode.GetValue("@z")));
+            _thumbRot = new Vector3(float.Parse(rotNode.GetValue("@x"), CultureInfo.InvariantCulture), float.Parse(rotNode.GetValue("@y"), CultureInfo.InvariantCulture), float.Parse(rotNode.GetValue("@z"), CultureInfo.InvariantCulture));
             //scale
             XMLNode scaleNode = thumbNode.GetNode("scale>0");
-            _thumbScale = new Vector3(float.Parse(scaleNode.GetValue("@x")), float.Parse(scaleNode.GetValue("@y")), float.Parse(scaleNode.GetValue("@z")));
+            _thumbScale = new Vector3(float.Parse(scaleNode.GetValue("@x"), CultureInfo.InvariantCulture), float.Parse(scaleNode.GetValue("@y"), CultureInfo.InvariantCulture), float.Parse(scaleNode.GetValue("@z"), CultureInfo.InvariantCulture));
         }
         XMLNode colorNode = _descNode.GetNode("color>0");
         if (colorNode != null)
@@ -267,10 +268,10 @@ public class PartData
             else
             {
 				this._colorName=string.Empty;
-                _color[0] = float.Parse(colorNode.GetValue("@r"));
-                _color[1] = float.Parse(colorNode.GetValue("@g"));
-                _color[2] = float.Parse(colorNode.GetValue("@b"));
-                _color[3] = float.Parse(colorNode.GetValue("@a"));
+                _color[0] = float.Parse(colorNode.GetValue("@r"), CultureInfo.InvariantCulture);
+                _color[1] = float.Parse(colorNode.GetValue("@g"), CultureInfo.InvariantCulture);
+                _color[2] = float.Parse(colorNode.GetValue("@b"), CultureInfo.InvariantCulture);
+                _color[3] = float.Parse(colorNode.GetValue("@a"), CultureInfo.InvariantCulture);
             }
         }
         //stats
@@ -278,9 +279,9 @@ public class PartData
         if (statsNode != null)
         {
             
-            _stats[0] = float.Parse(statsNode.GetValue("@armor"));
-            _stats[1] = float.Parse(statsNode.GetValue("@attack"));
-            _stats[2] = float.Parse(statsNode.GetValue("@speed"));
+            _stats[0] = float.Parse(statsNode.GetValue("@armor"), CultureInfo.InvariantCulture);
+            _stats[1] = float.Parse(statsNode.GetValue("@attack"), CultureInfo.InvariantCulture);
+            _stats[2] = float.Parse(statsNode.GetValue("@speed"), CultureInfo.InvariantCulture);
         }
         //price
         XMLNode priceNode = _descNode.GetNode("price>0");
@@ -293,18 +294,18 @@ public class PartData
         if (locNode2 != null)
         {
             _loc = new float[3];
-            _loc[0] = float.Parse(locNode2.GetValue("@x"));
-            _loc[1] = float.Parse(locNode2.GetValue("@y"));
-            _loc[2] = float.Parse(locNode2.GetValue("@z"));
+            _loc[0] = float.Parse(locNode2.GetValue("@x"), CultureInfo.InvariantCulture);
+            _loc[1] = float.Parse(locNode2.GetValue("@y"), CultureInfo.InvariantCulture);
+            _loc[2] = float.Parse(locNode2.GetValue("@z"), CultureInfo.InvariantCulture);
         }
         //rot
         XMLNode rotNode2 = _descNode.GetNode("rot>0");
         if (rotNode2 != null)
         {
             _rot = new float[3];
-            _rot[0] = float.Parse(rotNode2.GetValue("@x"));
-            _rot[1] = float.Parse(rotNode2.GetValue("@y"));
-            _rot[2] = float.Parse(rotNode2.GetValue("@z"));
+            _rot[0] = float.Parse(rotNode2.GetValue("@x"), CultureInfo.InvariantCulture);
+            _rot[1] = float.Parse(rotNode2.GetValue("@y"), CultureInfo.InvariantCulture);
+            _rot[2] = float.Parse(rotNode2.GetValue("@z"), CultureInfo.InvariantCulture);
         }
     }
 

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -41,5 +42,23 @@ public class CatalogueTests
             bot.AddPart(new PartData(DataManager.Instance.GetPartById(id)));
         }
         Assert.Equal(new[] { "KITA01", "KITB01", "KITC01" }, bot.GetProductDataList().ConvertAll(p => p.ProductID).OrderBy(id => id));
+    }
+
+    [Fact]
+    public void PartStatsReadTheSameWhereTheDeviceUsesACommaForDecimals()
+    {
+        TestGame.NewDataPath();
+        TestGame.StartDataManager();
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            PartData head = new PartData(DataManager.Instance.GetPartById("b_head"));
+            Assert.Equal(new[] { 0.06f, 0.04f, 0.06f }, head.stats);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 }
