@@ -422,9 +422,9 @@ public class PartData
 
     public void SetColor(string hex)
     {
-        // Reads the string as AARRGGBB order, but the values are stored into slots 0 to 3 as
-        // alpha, blue, green and red. The getters read those slots as r, g, b and a. The string
-        // must have at least 8 characters.
+        // Reads the string in AABBGGRR order and stores the values into slots 0 to 3 as red,
+        // green, blue and alpha, the order the getters read. The string must have at least 8
+        // characters.
         string strAlpha = hex.Substring(0, 2);
         string strBlue = hex.Substring(2, 2);
         string strGreen = hex.Substring(4, 2);
@@ -441,10 +441,10 @@ public class PartData
         float floatGreen = green / 255f;
         float floatRed = red / 255f;
 
-		_color[0]=floatAlpha;
-		_color[1]=floatBlue;
-		_color[2]=floatGreen;
-		_color[3]=floatRed;
+		_color[0]=floatRed;
+		_color[1]=floatGreen;
+		_color[2]=floatBlue;
+		_color[3]=floatAlpha;
     }
 
 	//.0. i'm simply going to send the color int / decimal.
