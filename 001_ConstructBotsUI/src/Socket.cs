@@ -271,7 +271,8 @@ public class Socket : MonoBehaviour {
     // and alternate to restore the socket to the exact state.  The socket is included
     // in the robot xml file as a subnode.
     public static void Deserialize(XMLNode node, Transform parentObj) {
-        // AddComponent runs the Socket's Awake immediately, before the fields below are assigned.
+        // AddComponent runs the Socket's Awake immediately, before the fields below are assigned,
+        // so the socket is moved under its parent again once that is known.
         GameObject go = new GameObject();
         go.name = node.GetValue("@name");
         go.transform.parent = parentObj;  // Temporarily attach the socket to the bot.  It will be moved by AddPart
@@ -279,6 +280,7 @@ public class Socket : MonoBehaviour {
         // Enum.Parse is case-sensitive and throws ArgumentException on names it does not know.
         socket.socketType = (SocketTypes)Enum.Parse(typeof(SocketTypes),node.GetValue("@type"));
         socket.location = (Directions)Enum.Parse(typeof(Directions), node.GetValue("@loc"));
+        socket.id = node.GetValue("@id");
         socket.alternateRotation.x = float.Parse(node.GetValue("@alt_rot_x"));
         socket.alternateRotation.y = float.Parse(node.GetValue("@alt_rot_y"));
         socket.alternateRotation.z = float.Parse(node.GetValue("@alt_rot_z"));
@@ -286,6 +288,7 @@ public class Socket : MonoBehaviour {
         // Find returns only active objects. If none matches, .transform throws.
         GameObject parentDisplay = GameObject.Find(node.GetValue("@parent"));        
         socket.parent = parentDisplay.transform;
+        go.transform.parent = socket.parent;
 
         Vector3 scale = new Vector3(float.Parse(node.GetValue("@scale_x")), 
                                     float.Parse(node.GetValue("@scale_y")), 
