@@ -27,6 +27,6 @@ public class CameraFocusBehavior : MonoBehaviour
 	void OnMouseUp()
 	{
 		// Uses OnMouseUp, so the focus happens on release over the collider.
-		cameraManager.FocusOn(colliderCenter);
+		cameraManager.FocusOn(transform.TransformPoint(colliderCenter));
 	}
 }

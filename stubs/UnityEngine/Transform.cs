@@ -65,7 +65,7 @@ namespace UnityEngine
             get { return parentT is null ? ls : Vector3.Scale(parentT.lossyScale, ls); }
         }
 
-        internal Vector3 TransformPoint(Vector3 p)
+        public Vector3 TransformPoint(Vector3 p)
         {
             Vector3 local = lp + lr * Vector3.Scale(ls, p);
             return parentT is null ? local : parentT.TransformPoint(local);
