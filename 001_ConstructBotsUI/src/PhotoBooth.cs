@@ -65,6 +65,7 @@ public class PhotoBooth : MonoBehaviour
     Texture2D texture = new Texture2D(_textureWidth, _textureHeight);
     texture.ReadPixels(new Rect(0, 0, _textureWidth, _textureHeight), 0, 0);
     texture.Apply();
+    CleanupImageGeneration();
     if (destroy)
     {
       obj.parent = null;
@@ -86,6 +87,7 @@ public class PhotoBooth : MonoBehaviour
     }
     else
     {
+      Destroy(texture);
       _isBusy = false;
       yield break;
     }
@@ -97,7 +99,7 @@ public class PhotoBooth : MonoBehaviour
 
   private void CleanupImageGeneration()
   {
-    if (_previousTexture == null)
+    if (RenderTexture.active == null)
     {
       return;
     }
