@@ -15,8 +15,10 @@ public class BuildSceneColorPanel : PanelAbstract {
 	private UICheckbox[] _checkBoxes;
 	
 	void Start() {
-		BoxCollider hackCollider = closeButton.GetComponent<BoxCollider>();
-		hackCollider.enabled = true;
+		if (closeButton != null) {
+			BoxCollider hackCollider = closeButton.GetComponent<BoxCollider>();
+			hackCollider.enabled = true;
+		}
 	}
 	
 	/// <summary>
@@ -24,8 +26,10 @@ public class BuildSceneColorPanel : PanelAbstract {
 	/// be clicked before the first frame after creation.
 	/// </summary>
 	public override void Init() {
-		BoxCollider hackCollider = closeButton.GetComponent<BoxCollider>();
-		hackCollider.enabled = false;
+		if (closeButton != null) {
+			BoxCollider hackCollider = closeButton.GetComponent<BoxCollider>();
+			hackCollider.enabled = false;
+		}
 		
 		instanceCount++;
 		base.Init();
