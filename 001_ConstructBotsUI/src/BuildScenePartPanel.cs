@@ -61,7 +61,7 @@ public class BuildScenePartPanel : PanelAbstract {
 			col.parent = transform;
 			col.localScale = scale;
 			col.localPosition = pos;
-			col.rotation = rot;
+			col.localRotation = rot;
 			_colorPanel.Init();
 			
 			StartCoroutine("AdditionalInits");
