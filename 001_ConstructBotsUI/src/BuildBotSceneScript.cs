@@ -409,7 +409,7 @@ public class BuildBotSceneScript : MonoBehaviour
 
         confirmationObj.transform.localScale = scale;
         confirmationObj.transform.localPosition = position;
-        confirmationObj.transform.rotation = rotation;
+        confirmationObj.transform.localRotation = rotation;
 
         return panel;
     }
@@ -458,7 +458,7 @@ public class BuildBotSceneScript : MonoBehaviour
 
         partPanel.localScale = scale;
         partPanel.localPosition = position;
-        partPanel.rotation = rotation;
+        partPanel.localRotation = rotation;
 
         ApplyPanelSpecificInitsAndEventHandlers(panel);
         ShowPanel(panel);
@@ -856,7 +856,7 @@ public class BuildBotSceneScript : MonoBehaviour
 
         confirmationObj.transform.localScale = scale;
         confirmationObj.transform.localPosition = position;
-        confirmationObj.transform.rotation = rotation;
+        confirmationObj.transform.localRotation = rotation;
 
         return panel;
     }
