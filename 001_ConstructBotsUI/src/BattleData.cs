@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -45,9 +46,9 @@ public class BattleData
 
         foreach (XMLNode opponent in opponentsList) {
             BotFightData data = new BotFightData();
-            data.Armor = float.Parse(opponent.GetValue("@armor"));
-            data.Speed = float.Parse(opponent.GetValue("@speed"));
-            data.FirePower = float.Parse(opponent.GetValue("@firepower"));
+            data.Armor = float.Parse(opponent.GetValue("@armor"), CultureInfo.InvariantCulture);
+            data.Speed = float.Parse(opponent.GetValue("@speed"), CultureInfo.InvariantCulture);
+            data.FirePower = float.Parse(opponent.GetValue("@firepower"), CultureInfo.InvariantCulture);
             _opponents.Add(data);
         }
     }
@@ -89,7 +90,7 @@ public class BattleData
     /// "faction", and a comma list for "parts".
     /// </summary>
     public float RequiredStatValue() {
-        return float.Parse(_requiredTypeValue);
+        return float.Parse(_requiredTypeValue, CultureInfo.InvariantCulture);
     }
 
     public string[] RequiredParts() {

@@ -500,7 +500,7 @@ public class DataManager : MonoBehaviour
             return -1f;
         }
 
-        return float.Parse(node.GetValue("@health"));
+        return float.Parse(node.GetValue("@health"), System.Globalization.CultureInfo.InvariantCulture);
     }
 
     public XMLNodeList GetJunkPartsForSocket(Socket socket)

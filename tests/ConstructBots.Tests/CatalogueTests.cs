@@ -45,16 +45,19 @@ public class CatalogueTests
     }
 
     [Fact]
-    public void PartStatsReadTheSameWhereTheDeviceUsesACommaForDecimals()
+    public void PartStatsAndBattlesReadTheSameWhereTheDeviceUsesACommaForDecimals()
     {
         TestGame.NewDataPath();
-        TestGame.StartDataManager();
         CultureInfo culture = CultureInfo.CurrentCulture;
         CultureInfo.CurrentCulture = new CultureInfo("de-DE");
         try
         {
+            TestGame.StartDataManager();
             PartData head = new PartData(DataManager.Instance.GetPartById("b_head"));
             Assert.Equal(new[] { 0.06f, 0.04f, 0.06f }, head.stats);
+            BattleData battle = DataManager.Instance.GetMissionData(0).GetBattle(0);
+            Assert.Equal(0.3f, battle.RequiredStatValue());
+            Assert.Equal(0.2f, battle.GetOpponent(0).Armor);
         }
         finally
         {
