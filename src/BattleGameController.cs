@@ -71,7 +71,7 @@ public class BattleGameController : PanelAbstract
 		Vector3 locPosition = battleProgressIndicator.transform.localPosition;
 		// A result in 0..1 maps to -260..260, then the sign is flipped; for example 1.0 gives 260,
 		// then -260.
-		locPosition.x = (float)_fightResults[_progressCurrentLocIndex] * 520 - 260;
+		locPosition.x = _fightResults[_progressCurrentLocIndex] * 520 - 260;
         locPosition.x *= -1;
 		
 		float tweenDuration = 0.2f;

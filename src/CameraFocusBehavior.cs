@@ -12,7 +12,7 @@ public class CameraFocusBehavior : MonoBehaviour
 	void Start () 
 	{
 		cameraManager = GameObject.Find("CameraManager").GetComponent<CameraManager>();
-		BoxCollider col = (BoxCollider)gameObject.GetComponent<BoxCollider>();
+		BoxCollider col = gameObject.GetComponent<BoxCollider>();
 		// Center is in the collider's local space.
 		colliderCenter = col.center;
 	}
