@@ -215,7 +215,6 @@ public class BattleEndController : PanelAbstract
 		//wait .5 seconds then scan for missing parts
         if(_scannedBotSocket[_currentBotIndex] != null)
         {
-            Socket[] missingSockets = _scannedBotSocket[_currentBotIndex];
             botManager.ShowMissingPartIcons(missingPartIconPrefab, _scannedBotSocket[_currentBotIndex]);
             freePartsButton.SetActive(botManager.ReadyForJunkParts());
         }

@@ -1086,7 +1086,6 @@ public class BuildBotSceneScript : MonoBehaviour
                 // again.
                 if (_currentPanel is CBUI_PickNamePanel)
                 {
-                    CBUI_PickNamePanel npanel = _currentPanel as CBUI_PickNamePanel;
                     // Reset name to default to facilitate back button support
                     DataManager.User.GetCurrentBot().SetName(string.Empty);
 

@@ -74,7 +74,7 @@ namespace ConstructBotsUI
 			print ("attempted path: " + AttemptedPath);
 			// Instantiating the list runs PrefabList.Awake, which makes this copy the current
 			// PrefabList.
-			GameObject temp = Instantiate(_localizedPrefabList) as GameObject;
+			Instantiate(_localizedPrefabList);
 			Localization.instance.currentLanguage = "strings_" + locale;
 
 
