@@ -60,8 +60,7 @@ public class MissionData {
 	public void Load()
 	{
 		_battles = new List<BattleData>();
-		AssetManager am = AssetManager.Instance;
-		TextAsset textAsset =am.LoadText(_path);
+		TextAsset textAsset =AssetManager.Instance.LoadText(_path);
 		XMLParser parser = new XMLParser ();
 		XMLNode node =	parser.Parse (textAsset.text);
 		

@@ -79,9 +79,7 @@ public class PickQuestionPanel : PanelAbstract
 	
 	private string getSelectedName()
 	{
-		string result = leftPanelSnap.selectedItem.GetComponent<UILabel>().text;
-		
-		return result;
+		return leftPanelSnap.selectedItem.GetComponent<UILabel>().text;
 	}
 	
 	private void CleanupButton(GameObject btn)

@@ -91,11 +91,9 @@ namespace ConstructBotsUI
 		{
 			GameObject prefab = PrefabList.instance.partPackItemPrefab;
 			GameObject obj;
-			PartPackData ppd;
 			
-			foreach (PartPackData d in data)
+			foreach (PartPackData ppd in data)
 			{
-				ppd = d;
 				obj = Instantiate(prefab) as GameObject;
 				
 				// DDL Build Mode
