@@ -96,8 +96,8 @@ public class BuildBotSceneScript : MonoBehaviour
             {
                 return;
             }
-            States tempState = _editStates[_currentStateIndex];
-            switch (tempState)
+            States leavingState = _editStates[_currentStateIndex];
+            switch (leavingState)
             {
 					
                 case States.EditBot:
@@ -322,7 +322,7 @@ public class BuildBotSceneScript : MonoBehaviour
             return true;
         }
 
-        bool nextState;
+        bool nextStateAvailable;
         States state = _editStates[_currentStateIndex];
 
         switch (state)
@@ -330,32 +330,32 @@ public class BuildBotSceneScript : MonoBehaviour
             case States.EditBot:
                 // This check has a side effect. The first time all required sockets are full, the
                 // one-time build instructions dialog is also shown.
-                nextState = botPartManager.GetAllRequiredSocketsFull();
-                if (nextState && !DataManager.User.ViewedBuildInstructions)
+                nextStateAvailable = botPartManager.GetAllRequiredSocketsFull();
+                if (nextStateAvailable && !DataManager.User.ViewedBuildInstructions)
                 {
                     ShowKeepBuildingDialog();
 
                 }
                 break;
             case States.ChooseName:
-                nextState = DataManager.User.GetCurrentBot().Name != string.Empty;
+                nextStateAvailable = DataManager.User.GetCurrentBot().Name != string.Empty;
                 break;
             case States.ChooseFaction:
                 PickFactionPanel facPanel = _currentPanel as PickFactionPanel;
                 // Without a faction panel on screen, or with no faction picked, the user cannot go
                 // forward.
-                nextState = (facPanel != null) ? !(facPanel.faction == BotData.Factions.Unknown) : false;
+                nextStateAvailable = (facPanel != null) ? !(facPanel.faction == BotData.Factions.Unknown) : false;
                 break;
             case States.SaveBot:
-                nextState = false;
+                nextStateAvailable = false;
                 break;
             default:
                 // Any other state can go forward while it is not the last in the sequence.
-                nextState = (_currentStateIndex + 1) <= _editStates.Length - 1;
+                nextStateAvailable = (_currentStateIndex + 1) <= _editStates.Length - 1;
                 break;
 
         }
-        return nextState;
+        return nextStateAvailable;
     }
 
     void ShowKeepBuildingDialog()
@@ -439,12 +439,12 @@ public class BuildBotSceneScript : MonoBehaviour
     /// </summary>
     void ShowPanel(Transform prefab, Socket socket = null)
     {
-        Transform partPanel = (Instantiate(prefab)) as Transform;
-        Vector3 scale = partPanel.localScale;
-        Vector3 position = partPanel.localPosition;
-        Quaternion rotation = partPanel.localRotation;
+        Transform panelTransform = (Instantiate(prefab)) as Transform;
+        Vector3 scale = panelTransform.localScale;
+        Vector3 position = panelTransform.localPosition;
+        Quaternion rotation = panelTransform.localRotation;
 
-        PanelAbstract panel = partPanel.gameObject.GetComponent<PanelAbstract>();
+        PanelAbstract panel = panelTransform.gameObject.GetComponent<PanelAbstract>();
 
         if (panel is BuildScenePartPanel)
         {
@@ -456,9 +456,9 @@ public class BuildBotSceneScript : MonoBehaviour
             panel.Init();
         }
 
-        partPanel.localScale = scale;
-        partPanel.localPosition = position;
-        partPanel.localRotation = rotation;
+        panelTransform.localScale = scale;
+        panelTransform.localPosition = position;
+        panelTransform.localRotation = rotation;
 
         ApplyPanelSpecificInitsAndEventHandlers(panel);
         ShowPanel(panel);
