@@ -108,14 +108,14 @@ public class BattleGameController : PanelAbstract
     private void AddDebris()
     {
         Transform animation = Instantiate(animatedDebris) as Transform;
-        Vector3 parentScale = animation.localScale;
+        Vector3 scale = animation.localScale;
         // Local values are saved before reparenting and put back afterwards.
         Vector3 position = animation.localPosition;
         Quaternion rotation = animation.localRotation;
 
         animation.parent = transform;
         animation.localPosition = position;
-        animation.localScale = parentScale;
+        animation.localScale = scale;
         animation.localRotation = rotation;
 
         Animation ani = animation.gameObject.GetComponent<Animation>();
@@ -134,18 +134,18 @@ public class BattleGameController : PanelAbstract
     {
         // An extra parent scaled 2x doubles the effect's size, leaving the prefab's own scale as
         // it was.
-        GameObject cachedTransform = new GameObject();
-        cachedTransform.transform.parent = transform;
+        GameObject scaledParent = new GameObject();
+        scaledParent.transform.parent = transform;
 
         Transform animationInstance = Instantiate(prefab) as Transform;
         Vector3 cachedScale = animationInstance.localScale;
 
         position.z = animationInstance.localPosition.z;
 
-        animationInstance.parent = cachedTransform.transform;
+        animationInstance.parent = scaledParent.transform;
         animationInstance.localPosition = position;
         animationInstance.localScale = cachedScale;
-        cachedTransform.transform.localScale = new Vector3(2, 2, 2);
+        scaledParent.transform.localScale = new Vector3(2, 2, 2);
 
         UISpriteAnimation animation = animationInstance.gameObject.GetComponent<UISpriteAnimation>();
         _spriteAnimations.Add(animation);
