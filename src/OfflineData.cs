@@ -22,10 +22,10 @@ public class OfflineData {
 		// Both keys must be present as the strings "true" or "false". A missing key or a
 		// non-object input throws here.
 		Hashtable table = MiniJSON.JsonDecode(json) as Hashtable;
-		OfflineData dd = new OfflineData();
-		dd.isOffline = bool.Parse(table[KEY_IS_OFFLINE] as string);
-		dd.offlineDataExists = bool.Parse(table[KEY_OFFLINE_DATA_EXISTS] as string);
-		return dd;
+		OfflineData data = new OfflineData();
+		data.isOffline = bool.Parse(table[KEY_IS_OFFLINE] as string);
+		data.offlineDataExists = bool.Parse(table[KEY_OFFLINE_DATA_EXISTS] as string);
+		return data;
 	}
 	
 	public Hashtable GetSimpleHashTable()
