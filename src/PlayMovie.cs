@@ -44,8 +44,8 @@ public class PlayMovie : MonoBehaviour
         //handle cancel on input
         yield return new WaitForSeconds(1);
 
-        float endTime = Time.realtimeSinceStartup - startTime;
-        TrackingUtilWrapper.trackInteraction(TrackingUtilWrapper.LINKID_VIDEO_STOP, TrackingUtilWrapper.SECTION_INTRO_VIDEO, fileName, endTime + string.Empty);
+        float elapsedTime = Time.realtimeSinceStartup - startTime;
+        TrackingUtilWrapper.trackInteraction(TrackingUtilWrapper.LINKID_VIDEO_STOP, TrackingUtilWrapper.SECTION_INTRO_VIDEO, fileName, elapsedTime + string.Empty);
 
         SceneManager.Instance.ShowScene(SceneManager.Scene.Intro);
     }
