@@ -101,9 +101,9 @@ namespace ConstructBotsUI
                 go.transform.localPosition = Vector3.zero;
                 go.transform.localScale = new Vector3(1f, 1f, 1f);
                 
-                VideoForGalleryController cfg = go.GetComponent<VideoForGalleryController>();
+                VideoForGalleryController vfgc = go.GetComponent<VideoForGalleryController>();
                 // The tile's fields are filled one frame later, after its own Start has run.
-                StartCoroutine(updateText(cfg, vd));
+                StartCoroutine(updateText(vfgc, vd));
             }
         }
 
