@@ -53,11 +53,11 @@ namespace ConstructBotsUI
 		{
 			string outputLocale = DefaultLocaleCodeWhenLanguageCodeNotSupported;
 			
-			string localeCodeKey = string.Empty;
+			string joinedLocaleCodes = string.Empty;
 			// A language missing from the dictionary also falls back to the default locale.
-			if(_languageDictionary != null && _languageDictionary.TryGetValue(languageCode, out localeCodeKey))
+			if(_languageDictionary != null && _languageDictionary.TryGetValue(languageCode, out joinedLocaleCodes))
 			{
-				List<string> localeCodes = new List<string>(localeCodeKey.Split(','));
+				List<string> localeCodes = new List<string>(joinedLocaleCodes.Split(','));
 
 				string found = localeCodes.Find(delegate(string s)
 					{
