@@ -118,8 +118,8 @@ public class PickQuestionPanel : PanelAbstract
 			lbl.lineWidth = 700;
 			lbl.text = data.text;
 			
-			IDComponent id = go.AddComponent<IDComponent>();
-			id.id = data.id;
+			IDComponent idComponent = go.AddComponent<IDComponent>();
+			idComponent.id = data.id;
 			
 			go.transform.parent = grid.gameObject.transform;
 			go.transform.localScale = new Vector3(30f, 30f, 1f);
