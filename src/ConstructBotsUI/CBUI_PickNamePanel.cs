@@ -81,17 +81,17 @@ namespace ConstructBotsUI {
 		/// centered, non-empty entry.
 		/// </summary>
 		public void OnCenteringFinished() {
-			GameObject obj1 = _leftCenter.centeredObject;
-			GameObject obj2 = _rightCenter.centeredObject;
+			GameObject leftEntry = _leftCenter.centeredObject;
+			GameObject rightEntry = _rightCenter.centeredObject;
 			
 			string result = string.Empty;
 			
-			if (obj1 != null && obj2 != null) {
-				string s1 = obj1.GetComponent<UILabel>().text;
-				string s2 = obj2.GetComponent<UILabel>().text;
+			if (leftEntry != null && rightEntry != null) {
+				string leftWord = leftEntry.GetComponent<UILabel>().text;
+				string rightWord = rightEntry.GetComponent<UILabel>().text;
 				
-				if (s1 != string.Empty && s2 != string.Empty) {
-					result = string.Format(_format, s1, s2);
+				if (leftWord != string.Empty && rightWord != string.Empty) {
+					result = string.Format(_format, leftWord, rightWord);
 				}
 			}
 			
@@ -130,16 +130,16 @@ namespace ConstructBotsUI {
 		} 
 		
 		void OnGetUserNameSuccess(Hashtable response) {
-			ArrayList temp1 = response["part1"] as ArrayList;
-			ArrayList temp2 = response["part2"] as ArrayList;
+			ArrayList leftNames = response["part1"] as ArrayList;
+			ArrayList rightNames = response["part2"] as ArrayList;
 			// Both arrays start with one empty slot, so two server names become three entries,
 			// since the first is dropped when names are randomized.
-			string[] lc = new string[temp1.Count + 1];  // Note the extra element because the grabbing ignores the 1st element
-			string[] rc = new string[temp2.Count + 1]; 
-			temp1.CopyTo(lc, 1);
-			temp2.CopyTo(rc, 1);
-			PopulateColumn(leftGrid, lc, leftPanel);
-			PopulateColumn(rightGrid, rc, rightPanel);
+			string[] leftColumn = new string[leftNames.Count + 1];  // Note the extra element because the grabbing ignores the 1st element
+			string[] rightColumn = new string[rightNames.Count + 1]; 
+			leftNames.CopyTo(leftColumn, 1);
+			rightNames.CopyTo(rightColumn, 1);
+			PopulateColumn(leftGrid, leftColumn, leftPanel);
+			PopulateColumn(rightGrid, rightColumn, rightPanel);
 			Recenter();
 		}
 		
@@ -209,18 +209,18 @@ namespace ConstructBotsUI {
 		/// With randomizing on, entry 0 is skipped, so the lists must reserve a leading slot.
 		/// </summary>
 		void PopulateColumn(UIGrid grid, string[] names, UIDraggablePanel panel) {
-			string[] temp;
+			string[] shownNames;
 			if (randomizeNameSelection) {
-				temp = new string[names.Length - 1];
+				shownNames = new string[names.Length - 1];
 				for (int i = 1; i < names.Length; i++) {
-					temp[i-1] = names[i];
+					shownNames[i-1] = names[i];
 				}
 			} else {
-				temp = new string[names.Length];
-				names.CopyTo(temp, 0);
+				shownNames = new string[names.Length];
+				names.CopyTo(shownNames, 0);
 			}
 			
-			foreach (string name in temp) {
+			foreach (string name in shownNames) {
 				GameObject go = Object.Instantiate(PrefabList.instance.PickerTextItem) as GameObject;
 				UILabel lbl = go.GetComponent<UILabel>();
 				lbl.text = name;
@@ -233,10 +233,10 @@ namespace ConstructBotsUI {
 			
 			if (randomizeNameSelection) {
 				// Scrolls to a random entry: with 10 names and index 4 the drag amount is 0.4.
-				int index = Random.Range(0, temp.Length);
-				float v = (index * 1.0f)/temp.Length;
+				int index = Random.Range(0, shownNames.Length);
+				float dragAmount = (index * 1.0f)/shownNames.Length;
 				
-				panel.SetDragAmount(0, v, false);
+				panel.SetDragAmount(0, dragAmount, false);
 			}
 		}
 		
