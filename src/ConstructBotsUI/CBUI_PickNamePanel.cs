@@ -244,15 +244,12 @@ namespace ConstructBotsUI {
 			string list = Localization.instance.Get(string.Format("{0}.Names_Left", localizationPrefix));
 			// Localized lists are comma-separated with no trimming, so spaces after commas stay
 			// part of the names.
-			string[] result = list.Split(","[0]);
-			
-			return result;
+			return list.Split(","[0]);
 		}
 		
 		string[] GetRightList() {
 			string list = Localization.instance.Get(string.Format("{0}.Names_Right", localizationPrefix));
-			string[] result = list.Split(","[0]);
-			return result;
+			return list.Split(","[0]);
 		}
 	}
 }
