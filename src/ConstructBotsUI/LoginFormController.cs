@@ -109,18 +109,18 @@ namespace ConstructBotsUI
         private string _pickedName = string.Empty;
         private void showNamePicker() {
             GameObject go = PanelUtil.instance.instantiateAndScalePanel(PrefabList.instance.NamePicker, transform);
-            CBUI_PickNamePanel sc = go.GetComponent<CBUI_PickNamePanel>();
-            sc.PanelStateChangeEvent += HandlePanelPanelStateChangeEvent;
-            sc.InitWithLocalizationPrefix(CBUI_PickNamePanel.NAME_SELECTOR);
+            CBUI_PickNamePanel nameScript = go.GetComponent<CBUI_PickNamePanel>();
+            nameScript.PanelStateChangeEvent += HandlePanelPanelStateChangeEvent;
+            nameScript.InitWithLocalizationPrefix(CBUI_PickNamePanel.NAME_SELECTOR);
 
         }
         private void HandlePanelPanelStateChangeEvent (object source, PanelAbstract.PanelState state) {
             if(state == PanelAbstract.PanelState.CloseRequested || state == PanelAbstract.PanelState.NextPanelRequested) {
                 if(source is CBUI_PickNamePanel) {
                     GameObject go = (source as CBUI_PickNamePanel).gameObject;
-                    UILabel l = _buttonShowNamePicker.GetComponentInChildren<UILabel>();
+                    UILabel buttonLabel = _buttonShowNamePicker.GetComponentInChildren<UILabel>();
                     _pickedName = (source as CBUI_PickNamePanel).SelectedName;
-                    l.text = _pickedName;
+                    buttonLabel.text = _pickedName;
                     print("HandlePanelPanelStateChangeEvent: name=" + _pickedName);
                     PanelUtil.instance.closePanel(go);
                 }
