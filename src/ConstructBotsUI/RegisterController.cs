@@ -52,9 +52,7 @@ namespace ConstructBotsUI
 			int d2 = Random.Range(0,10);
 			int d3 = Random.Range(0,10);
 			int d4 = Random.Range(0,10);
-			string final = string.Format("{0}{1}{2}{3}", d1, d2, d3, d4);
-			
-			_digits.text = final;
+			_digits.text = string.Format("{0}{1}{2}{3}", d1, d2, d3, d4);
 		}
 
 		#endregion
