@@ -57,8 +57,8 @@ namespace ConstructBotsUI
 			// clip logs about 31.
 			Handheld.PlayFullScreenMovie(fileName, Color.black, FullScreenMovieControlMode.CancelOnInput);
 			yield return new WaitForSeconds(1.0f);
-			float endTime = Time.realtimeSinceStartup - startTime;
-			TrackingUtilWrapper.trackInteraction(TrackingUtilWrapper.LINKID_VIDEO_STOP, TrackingUtilWrapper.SECTION_VIDEO_GALLERY, fileName, endTime.ToString());
+			float elapsedTime = Time.realtimeSinceStartup - startTime;
+			TrackingUtilWrapper.trackInteraction(TrackingUtilWrapper.LINKID_VIDEO_STOP, TrackingUtilWrapper.SECTION_VIDEO_GALLERY, fileName, elapsedTime.ToString());
 			dispatchEvent(VideoEvents.Stop);
 		}
 		
