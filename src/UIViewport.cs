@@ -22,11 +22,11 @@ public class UIViewport : MonoBehaviour
   {
     if (this.topLeft != null && this.bottomRight != null)
     {
-      Vector3 vector = this.sourceCamera.WorldToScreenPoint(this.topLeft.position);
-      Vector3 vector2 = this.sourceCamera.WorldToScreenPoint(this.bottomRight.position);
+      Vector3 topLeftOnScreen = this.sourceCamera.WorldToScreenPoint(this.topLeft.position);
+      Vector3 bottomRightOnScreen = this.sourceCamera.WorldToScreenPoint(this.bottomRight.position);
       // Viewport rect in 0..1 screen fractions; corners at x 100 and 300 on an 800-wide screen
       // give x 0.125, width 0.25.
-      Rect rect = new Rect(vector.x / Screen.width, vector2.y / Screen.height, (vector2.x - vector.x) / Screen.width, (vector.y - vector2.y) / Screen.height);
+      Rect rect = new Rect(topLeftOnScreen.x / Screen.width, bottomRightOnScreen.y / Screen.height, (bottomRightOnScreen.x - topLeftOnScreen.x) / Screen.width, (topLeftOnScreen.y - bottomRightOnScreen.y) / Screen.height);
       // Scaling by the rect height keeps world units per pixel the same as a full-screen camera of
       // fullSize.
       float orthographicSize = this.fullSize * rect.height;
