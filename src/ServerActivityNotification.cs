@@ -62,18 +62,18 @@ public class ServerActivityNotification : PanelAbstract {
 		Vector3 originalLocalPos = instance.transform.localPosition;
 		originalLocalPos += offsetPos;
 		
-		ServerActivityNotification sanObj = instance.GetComponent<ServerActivityNotification>();
+		ServerActivityNotification notification = instance.GetComponent<ServerActivityNotification>();
 		
 		// Reparenting can alter the local transform, so the saved prefab values are reapplied
 		// afterwards.
 		instance.transform.parent = parent;
 		
-		sanObj.Init(msg);
+		notification.Init(msg);
 		
 		instance.transform.localScale = originalScale;	
 		instance.transform.localPosition = originalLocalPos;
 		instance.transform.localRotation = originalRot;
 		
-		return sanObj;
+		return notification;
 	}
 }
