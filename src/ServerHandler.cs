@@ -395,10 +395,10 @@ public class ServerHandler : MonoBehaviour
 		string[] botData = new string[length];
 		for( int i=0; i<length; i++ )
 		{
-			BotData tmpBot = botArray[i];
-			botIds[i] = tmpBot.BotId;
+			BotData bot = botArray[i];
+			botIds[i] = bot.BotId;
 			
-			botData[i] = tmpBot.EncodeAsJson();			
+			botData[i] = bot.EncodeAsJson();			
 		}
 		
 		Hashtable actionHash = new Hashtable();
@@ -438,10 +438,10 @@ public class ServerHandler : MonoBehaviour
 		string[] botData = new string[length];
 		for( int i=0; i<length; i++ )
 		{
-			BotData tmpBot = botArray[i];
-			botIds[i] = tmpBot.BotId;
+			BotData bot = botArray[i];
+			botIds[i] = bot.BotId;
 			
-			botData[i] = tmpBot.EncodeAsJson();			
+			botData[i] = bot.EncodeAsJson();			
 		}
 		
 		Hashtable actionHash = new Hashtable();
