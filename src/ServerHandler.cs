@@ -577,25 +577,19 @@ public class ServerHandler : MonoBehaviour
 		crypto = new EncryptionUtil();
 		
 		string textToEncrypt = MiniJSON.JsonEncode(hash);
-		string encryptedText = crypto.Encrypt(textToEncrypt);
-
-		return encryptedText;
+		return crypto.Encrypt(textToEncrypt);
 	}
 
 	private string Base64Encode(string source)
 	{
 		byte[] encbuff = System.Text.Encoding.UTF8.GetBytes(source);
-		string encodedSource = System.Convert.ToBase64String(encbuff);
-		
-		return encodedSource;
+		return System.Convert.ToBase64String(encbuff);
 	}
 
 	private string Base64Decode(string encoded)
 	{
 		byte[] decbuff = System.Convert.FromBase64String(encoded);
-		string decodedSource = System.Text.Encoding.UTF8.GetString(decbuff);
-		
-		return decodedSource;
+		return System.Text.Encoding.UTF8.GetString(decbuff);
 	}
 
 	public void CheckNetworkStatus()
