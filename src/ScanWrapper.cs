@@ -26,7 +26,7 @@ public class ScanWrapper : MonoBehaviour
 		_plugin = this.gameObject.AddComponent<EasyCodeScannerPlugin>();
 		((EasyCodeScannerPlugin)_plugin).OnScanEvent += OnScanEvent;
 		// The requested camera size fields are not used here; 640x480 is always passed.
-		_plugin.StartPlugin(_millisecondsBetweenScans, 640, 480);
+		_plugin.StartPlugin(_millisecondsBetweenScans, EasyCodeScannerPlugin.DEFAULT_CAMERA_WIDTH, EasyCodeScannerPlugin.DEFAULT_CAMERA_HEIGHT);
 		_scanActive = true;
 	}
 	
