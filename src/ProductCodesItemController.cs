@@ -26,8 +26,7 @@ public class ProductCodesItemController : MonoBehaviour {
 		{
 			// Paths are loaded as given, with no localization; a missing resource leaves a null
 			// texture.
-			Texture2D tex = Resources.Load(value) as Texture2D;
-			_textureBox.mainTexture = tex;
+			_textureBox.mainTexture = Resources.Load(value) as Texture2D;
 		}
 	}
 	
@@ -35,8 +34,7 @@ public class ProductCodesItemController : MonoBehaviour {
 	{
 		set
 		{
-			Texture2D tex = Resources.Load(value) as Texture2D;
-			_texturePack.mainTexture = tex;
+			_texturePack.mainTexture = Resources.Load(value) as Texture2D;
 		}
 	}
 }
