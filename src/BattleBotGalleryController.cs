@@ -241,13 +241,13 @@ public class BattleBotGalleryController : PanelAbstract
         MissionSelectBotBoxController botController = _galleryImageHolderHash[data] as MissionSelectBotBoxController;
         _previousTexture = RenderTexture.active;
         // A 512 by 512 temporary texture with a 24-bit depth buffer.
-        RenderTexture _renderTexture = RenderTexture.GetTemporary(width, width, 24);
+        RenderTexture renderTexture = RenderTexture.GetTemporary(width, width, 24);
         
-        _renderTexture.DiscardContents();
-        _textureCamera.targetTexture = _renderTexture;
+        renderTexture.DiscardContents();
+        _textureCamera.targetTexture = renderTexture;
         _textureCamera.gameObject.SetActive(true);
         
-        RenderTexture.active = _renderTexture;
+        RenderTexture.active = renderTexture;
         _textureCamera.Render();
 
         Texture2D tex = new Texture2D(width, width);
