@@ -395,10 +395,10 @@ public class ServerHandler : MonoBehaviour
 		string[] botData = new string[length];
 		for( int i=0; i<length; i++ )
 		{
-			BotData tmpBot = botArray[i];
-			botIds[i] = tmpBot.BotId;
+			BotData bot = botArray[i];
+			botIds[i] = bot.BotId;
 			
-			botData[i] = tmpBot.EncodeAsJson();			
+			botData[i] = bot.EncodeAsJson();			
 		}
 		
 		Hashtable actionHash = new Hashtable();
@@ -438,10 +438,10 @@ public class ServerHandler : MonoBehaviour
 		string[] botData = new string[length];
 		for( int i=0; i<length; i++ )
 		{
-			BotData tmpBot = botArray[i];
-			botIds[i] = tmpBot.BotId;
+			BotData bot = botArray[i];
+			botIds[i] = bot.BotId;
 			
-			botData[i] = tmpBot.EncodeAsJson();			
+			botData[i] = bot.EncodeAsJson();			
 		}
 		
 		Hashtable actionHash = new Hashtable();
@@ -577,25 +577,19 @@ public class ServerHandler : MonoBehaviour
 		crypto = new EncryptionUtil();
 		
 		string textToEncrypt = MiniJSON.JsonEncode(hash);
-		string encryptedText = crypto.Encrypt(textToEncrypt);
-
-		return encryptedText;
+		return crypto.Encrypt(textToEncrypt);
 	}
 
 	private string Base64Encode(string source)
 	{
 		byte[] encbuff = System.Text.Encoding.UTF8.GetBytes(source);
-		string encodedSource = System.Convert.ToBase64String(encbuff);
-		
-		return encodedSource;
+		return System.Convert.ToBase64String(encbuff);
 	}
 
 	private string Base64Decode(string encoded)
 	{
 		byte[] decbuff = System.Convert.FromBase64String(encoded);
-		string decodedSource = System.Text.Encoding.UTF8.GetString(decbuff);
-		
-		return decodedSource;
+		return System.Text.Encoding.UTF8.GetString(decbuff);
 	}
 
 	public void CheckNetworkStatus()
