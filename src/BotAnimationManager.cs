@@ -300,7 +300,7 @@ public class BotAnimationManager : MonoBehaviour
 		}
 		else
 		{
-			PlayMechanimAnimation(type);
+			PlayMecanimAnimation(type);
 		}
 		
 		
@@ -310,7 +310,7 @@ public class BotAnimationManager : MonoBehaviour
 	/// If the bot is in vehicle form, it first transforms back and the requested animation is
 	/// queued to run after.
 	/// </summary>
-	private void PlayMechanimAnimation(AnimationType type)
+	private void PlayMecanimAnimation(AnimationType type)
 	{
 		if (_isTransformed)
 		{
