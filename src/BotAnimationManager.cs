@@ -183,17 +183,17 @@ public class BotAnimationManager : MonoBehaviour
 	void Update () 
 	{	
 
-		bool isProgress = GetPoseInProgress();
+		bool poseInProgress = GetPoseInProgress();
 
 		// Hot spots are hidden until the requested pose actually starts, then shown again once it
 		// ends.
-		if (_waitingForPose && isProgress)
+		if (_waitingForPose && poseInProgress)
 		{
 			_poseBegan = true;
 			_waitingForPose = false;
 		}
 		
-		if (_poseBegan && !isProgress)
+		if (_poseBegan && !poseInProgress)
 		{
 			_poseBegan = false;
 			HotSpot.SetAllVisible(true);
