@@ -675,8 +675,7 @@ public class BotPartManager : MonoBehaviour
 	//add an unparented part
 	private static GameObject AddPart( Color partColor, PartData partData )
 	{
-		AssetManager assetManager = AssetManager.Instance;
-		GameObject part = assetManager.Instantiate( partData.prefabPath );
+		GameObject part = AssetManager.Instance.Instantiate( partData.prefabPath );
 		
 		if( null != part.transform.renderer &&
 		    partData.IsColorable()	)
