@@ -47,17 +47,17 @@ public class BattleSelectController : PanelAbstract
 	{
 		// Position and scale are read before reparenting and put back after, so the prefab's local
 		// layout survives the new parent.
-		Transform go = Instantiate(battleMissionBoxPrefab) as Transform;
+		Transform box = Instantiate(battleMissionBoxPrefab) as Transform;
 		
-		Vector3 pos = go.localPosition;
-		Vector3 scale = go.localScale;
+		Vector3 pos = box.localPosition;
+		Vector3 scale = box.localScale;
 		
-		go.parent = battleBoxParent;
+		box.parent = battleBoxParent;
 		
-		go.localPosition = pos;
-		go.localScale = scale;
+		box.localPosition = pos;
+		box.localScale = scale;
 		
-		BattleMissionBoxController wrapper = go.gameObject.GetComponent<BattleMissionBoxController>();
+		BattleMissionBoxController wrapper = box.gameObject.GetComponent<BattleMissionBoxController>();
 		
 		wrapper.BattleSelectEvent += HandleControllerBattleSelectEvent;
 		wrapper.Init(data, locked);
