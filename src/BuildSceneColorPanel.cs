@@ -16,8 +16,8 @@ public class BuildSceneColorPanel : PanelAbstract {
 	
 	void Start() {
 		if (closeButton != null) {
-			BoxCollider hackCollider = closeButton.GetComponent<BoxCollider>();
-			hackCollider.enabled = true;
+			BoxCollider closeButtonCollider = closeButton.GetComponent<BoxCollider>();
+			closeButtonCollider.enabled = true;
 		}
 	}
 	
@@ -27,8 +27,8 @@ public class BuildSceneColorPanel : PanelAbstract {
 	/// </summary>
 	public override void Init() {
 		if (closeButton != null) {
-			BoxCollider hackCollider = closeButton.GetComponent<BoxCollider>();
-			hackCollider.enabled = false;
+			BoxCollider closeButtonCollider = closeButton.GetComponent<BoxCollider>();
+			closeButtonCollider.enabled = false;
 		}
 		
 		instanceCount++;
