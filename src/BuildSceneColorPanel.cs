@@ -55,9 +55,8 @@ public class BuildSceneColorPanel : PanelAbstract {
 	public void Show(Colors.ColorNames colorName) {
 		foreach (UICheckbox current in _checkBoxes) {
 			
-			Colors col = current.gameObject.GetComponent<Colors>();
-			Colors.ColorNames c = col.selectedColor;
-				if (c == colorName) {
+			Colors colors = current.gameObject.GetComponent<Colors>();
+				if (colors.selectedColor == colorName) {
 					current.isChecked = true;
 					break;
 				}
@@ -78,10 +77,10 @@ public class BuildSceneColorPanel : PanelAbstract {
 		if (ColorPanelEvent == null || !state) {
 			return;
 		}
-		UICheckbox targ = (UICheckbox)UICheckbox.current;
-		Colors c = targ.gameObject.GetComponent<Colors>();
-		Color col = c.getSelectedColor();
-		ColorPanelEvent(this, ColorPanelEventType.ColorChanged, col, c.selectedColor);
+		UICheckbox checkbox = (UICheckbox)UICheckbox.current;
+		Colors colors = checkbox.gameObject.GetComponent<Colors>();
+		Color color = colors.getSelectedColor();
+		ColorPanelEvent(this, ColorPanelEventType.ColorChanged, color, colors.selectedColor);
 	}
 	
 	void OnDestroy() {
