@@ -77,7 +77,7 @@ public class BuildSceneColorPanel : PanelAbstract {
 		if (ColorPanelEvent == null || !state) {
 			return;
 		}
-		UICheckbox checkbox = (UICheckbox)UICheckbox.current;
+		UICheckbox checkbox = UICheckbox.current;
 		Colors colors = checkbox.gameObject.GetComponent<Colors>();
 		Color color = colors.getSelectedColor();
 		ColorPanelEvent(this, ColorPanelEventType.ColorChanged, color, colors.selectedColor);
