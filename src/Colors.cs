@@ -111,7 +111,7 @@ public class Colors : MonoBehaviour
 		{
 			foreach(DictionaryEntry d in colorHash) {
 				if((Color)d.Value == clr) {
-					return (ColorNames) ((int) d.Key); 
+					return (ColorNames) d.Key; 
 				}
 			}
 		}
