@@ -85,8 +85,7 @@ namespace ConstructBotsUI {
 		/// </summary>
 		void OnCenteringFinished()
 		{
-			int selectedID = _leftCenter.centeredObject.GetComponent<IDComponent>().id;
-			_selectedID = selectedID;
+			_selectedID = _leftCenter.centeredObject.GetComponent<IDComponent>().id;
 			_selectedQuestionText = _leftCenter.centeredObject.GetComponent<UILabel>().text;
 
 			dispatchName(_selectedQuestionText, _selectedID);
