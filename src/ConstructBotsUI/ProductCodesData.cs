@@ -26,10 +26,8 @@ namespace ConstructBotsUI
             // "ProductTypePackName.A1".
             string id_string = string.Format("ProductTypeDescription.{0}",ProductID);
             string pack_string = string.Format("ProductTypePackName.{0}",ProductID);
-            string Description = Localization.Localize(id_string);
-            string PackN = Localization.Localize(pack_string);
-            ProductName = Description;
-            PackName = PackN;
+            ProductName = Localization.Localize(id_string);
+            PackName = Localization.Localize(pack_string);
             ResourcePath_Box = dict ["pathBox"] as string;
             ResourcePath_Pack = dict ["pathPack"] as string;
         }
