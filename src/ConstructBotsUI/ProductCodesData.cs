@@ -24,10 +24,10 @@ namespace ConstructBotsUI
             Debug.Log(string.Format ("PRODUCT ID: {0}",ProductID));
             // For id "A1" the localization keys are "ProductTypeDescription.A1" and
             // "ProductTypePackName.A1".
-            string id_string = string.Format("ProductTypeDescription.{0}",ProductID);
-            string pack_string = string.Format("ProductTypePackName.{0}",ProductID);
-            ProductName = Localization.Localize(id_string);
-            PackName = Localization.Localize(pack_string);
+            string descriptionKey = string.Format("ProductTypeDescription.{0}",ProductID);
+            string packNameKey = string.Format("ProductTypePackName.{0}",ProductID);
+            ProductName = Localization.Localize(descriptionKey);
+            PackName = Localization.Localize(packNameKey);
             ResourcePath_Box = dict ["pathBox"] as string;
             ResourcePath_Pack = dict ["pathPack"] as string;
         }
