@@ -47,7 +47,7 @@ namespace ConstructBotsUI
 		private void registerClicked() {
 			// OnSuccess is subscribed before StartRegistration, so an event raised while the flow
 			// starts still reaches the handler.
-			GameObject go = PanelUtil.instance.instantiateAndScalePanel(PrefabList.instance.masterUIPrefab, this.transform) as GameObject;
+			GameObject go = PanelUtil.instance.instantiateAndScalePanel(PrefabList.instance.masterUIPrefab, this.transform);
 			MasterUIPanelController ctrl = go.GetComponent<MasterUIPanelController>();
 			ctrl.OnSuccess += new MasterUIPanelController.UserEvent(registerComplete);
 			ctrl.StartRegistration();
@@ -60,7 +60,7 @@ namespace ConstructBotsUI
 		}
 
 		private void loginClicked() {
-			GameObject go = PanelUtil.instance.instantiateAndScalePanel(PrefabList.instance.masterUIPrefab, this.transform) as GameObject;
+			GameObject go = PanelUtil.instance.instantiateAndScalePanel(PrefabList.instance.masterUIPrefab, this.transform);
 			MasterUIPanelController ctrl = go.GetComponent<MasterUIPanelController>();
 			ctrl.OnSuccess += new MasterUIPanelController.UserEvent(loginComplete);
 			ctrl.StartLogin();
@@ -72,7 +72,7 @@ namespace ConstructBotsUI
 		}
 		
 		private void forgotPasswordClicked() {
-			GameObject go = PanelUtil.instance.instantiateAndScalePanel(PrefabList.instance.masterUIPrefab, this.transform) as GameObject;
+			GameObject go = PanelUtil.instance.instantiateAndScalePanel(PrefabList.instance.masterUIPrefab, this.transform);
 			MasterUIPanelController ctrl = go.GetComponent<MasterUIPanelController>();
 			ctrl.OnSuccess += new MasterUIPanelController.UserEvent(forgotPasswordComplete);
 			ctrl.StartForgotPassword();
