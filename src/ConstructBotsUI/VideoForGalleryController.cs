@@ -27,10 +27,9 @@ namespace ConstructBotsUI
 		
 		public string ImageFile {
 			set { 
-				string file = value;
 				// Null if no Texture2D exists at that path under Resources; the tile then shows no
 				// image.
-				Texture2D texture = Resources.Load(file) as Texture2D;
+				Texture2D texture = Resources.Load(value) as Texture2D;
 				_texture.mainTexture = texture;
 				_texture.MakePixelPerfect();
 			}
