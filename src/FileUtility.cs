@@ -18,7 +18,6 @@ public class FileUtility : MonoBehaviour {
 	
 	public static string Read(string filename)
 	{
-		string output = string.Empty;
 		// Plain concatenation, so filename must start with a path separator.
 		string fullpath = Application.persistentDataPath + filename;
 		print("read file at path: " + fullpath);
@@ -27,9 +26,7 @@ public class FileUtility : MonoBehaviour {
 			File.Create(fullpath).Close();
 		}
 		
-		output = File.ReadAllText(fullpath);
-		
-		return output;
+		return File.ReadAllText(fullpath);
 	}
 	
 	public static void Write(string filename, string content)
