@@ -52,7 +52,7 @@ public class MoveToChild : MonoBehaviour {
 			pos.y = posValue;
 		}
 		float duration = _index * 0.05f;
-		TweenPosition tween = TweenPosition.Begin(gameObject,duration,pos) as TweenPosition;
+		TweenPosition tween = TweenPosition.Begin(gameObject,duration,pos);
 		tween.onFinished += OnTweenFinished;
 		
 	}
@@ -64,7 +64,7 @@ public class MoveToChild : MonoBehaviour {
 	void OnTweenFinished(UITweener tween)
 	{
 		tween.onFinished -= OnTweenFinished;
-		UIPanel panel = gameObject.GetComponent<UIPanel>() as UIPanel;
+		UIPanel panel = gameObject.GetComponent<UIPanel>();
 		
 		Vector4 clipRange = panel.clipRange;		
 		Vector3 pos =  gameObject.transform.localPosition;
