@@ -37,10 +37,10 @@ public class MoveToChild : MonoBehaviour {
 		int childCount = gameObject.transform.childCount;
 		grid = gameObject.GetComponent<UIGrid>();
 		
-		float multi = (grid.arrangement == UIGrid.Arrangement.Horizontal)? grid.cellWidth: grid.cellHeight;
+		float cellSize = (grid.arrangement == UIGrid.Arrangement.Horizontal)? grid.cellWidth: grid.cellHeight;
 		// Horizontal grid, cellWidth 100, index 3: x = -300 with a 0.15 s tween; index 0 moves
 		// instantly.
-		float posValue = multi * _index * -1;
+		float posValue = cellSize * _index * -1;
 		
 		Vector3 pos =  gameObject.transform.localPosition;
 		if(grid.arrangement == UIGrid.Arrangement.Horizontal)
