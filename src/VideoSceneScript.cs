@@ -9,7 +9,7 @@ public class VideoSceneScript : MonoBehaviour {
 	/// shows the Intro scene.
 	/// </summary>
 	void Start () {
-        skipButton = gameObject.GetComponentInChildren<UIImageButton>() as UIImageButton;
+        skipButton = gameObject.GetComponentInChildren<UIImageButton>();
         UIEventListener.Get(skipButton.gameObject).onClick += OnButtonPress;
         skipButton.gameObject.SetActive(false);
 	}
