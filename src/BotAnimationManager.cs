@@ -183,17 +183,17 @@ public class BotAnimationManager : MonoBehaviour
 	void Update () 
 	{	
 
-		bool isProgress = GetPoseInProgress();
+		bool poseInProgress = GetPoseInProgress();
 
 		// Hot spots are hidden until the requested pose actually starts, then shown again once it
 		// ends.
-		if (_waitingForPose && isProgress)
+		if (_waitingForPose && poseInProgress)
 		{
 			_poseBegan = true;
 			_waitingForPose = false;
 		}
 		
-		if (_poseBegan && !isProgress)
+		if (_poseBegan && !poseInProgress)
 		{
 			_poseBegan = false;
 			HotSpot.SetAllVisible(true);
@@ -300,7 +300,7 @@ public class BotAnimationManager : MonoBehaviour
 		}
 		else
 		{
-			PlayMechanimAnimation(type);
+			PlayMecanimAnimation(type);
 		}
 		
 		
@@ -310,7 +310,7 @@ public class BotAnimationManager : MonoBehaviour
 	/// If the bot is in vehicle form, it first transforms back and the requested animation is
 	/// queued to run after.
 	/// </summary>
-	private void PlayMechanimAnimation(AnimationType type)
+	private void PlayMecanimAnimation(AnimationType type)
 	{
 		if (_isTransformed)
 		{
