@@ -193,8 +193,8 @@ public class BotData
 		{
 			PartData part =newOrder[i];
 			float damageOffset = i*0.1f;
-			float temp = damageAmount * (1-damageOffset);
-			part.Health-=temp;
+			float damage = damageAmount * (1-damageOffset);
+			part.Health-=damage;
 		}
 	}
 	
