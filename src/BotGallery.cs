@@ -118,18 +118,17 @@ public class BotGallery : MonoBehaviour {
 	private void AddBuildMoreButton()
 	{
 		// Keeps the prefab's own local position and scale across the reparenting.
-		Transform go = Instantiate(buyMoreBotsPrefab, Vector3.zero, Quaternion.identity) as Transform;
+		Transform buildMoreEntry = Instantiate(buyMoreBotsPrefab, Vector3.zero, Quaternion.identity) as Transform;
 		
-		Vector3 pos = go.localPosition;
-		Vector3 scale = go.localScale;
+		Vector3 pos = buildMoreEntry.localPosition;
+		Vector3 scale = buildMoreEntry.localScale;
 		
-		go.parent = botParentPanel;
+		buildMoreEntry.parent = botParentPanel;
 			
-		go.localPosition = pos;
-		go.localScale = scale;
+		buildMoreEntry.localPosition = pos;
+		buildMoreEntry.localScale = scale;
 		
-		GameObject buyButon = go.FindChild("Button").gameObject;
-		buyMoreButton = buyButon;
+		buyMoreButton = buildMoreEntry.FindChild("Button").gameObject;
 		UIEventListener.Get(buyMoreButton).onClick += OnButtonClick;
 		
 	}
