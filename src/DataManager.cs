@@ -138,11 +138,11 @@ public class DataManager : MonoBehaviour
 
     public static void UpdateConnectionStatus()
     {
-        bool d = ConnectionDetector.DoesConnectionExist();
+        bool connectionExists = ConnectionDetector.DoesConnectionExist();
         // Keeps the saved offline flag and the in-memory status in step. Neither is written to
         // disk here.
-        _instance.isOffline = (false == d);
-        _instance._connectionStatus = (d) ? ConnectionStatus.ONLINE : ConnectionStatus.OFFLINE;
+        _instance.isOffline = (false == connectionExists);
+        _instance._connectionStatus = (connectionExists) ? ConnectionStatus.ONLINE : ConnectionStatus.OFFLINE;
     }
 
     public ConnectionStatus GetConnectionStatus()
@@ -466,18 +466,18 @@ public class DataManager : MonoBehaviour
 
         XMLNodeList setlistNodes = setlist.GetNodeList("root>0>set");
         string setPath;
-        TextAsset setJSON;
+        TextAsset setXML;
 
         XMLNode partsList;
         XMLNodeList partNodes;
 
         // Parts from every set are appended in setlist order into one list. GetPartById returns
         // the first match, so for a repeated id the earlier set wins.
-        foreach(XMLNode partlist in setlistNodes) {
-            setPath = partlist.GetValue("@path"); 
-            setJSON = _assetManager.LoadText(setPath);
+        foreach(XMLNode setNode in setlistNodes) {
+            setPath = setNode.GetValue("@path"); 
+            setXML = _assetManager.LoadText(setPath);
 
-            partsList = xmlParser.Parse(setJSON.text);
+            partsList = xmlParser.Parse(setXML.text);
 
             partNodes = partsList.GetNodeList("root>0>part");
             foreach(XMLNode part in partNodes) {
