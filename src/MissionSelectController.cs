@@ -320,9 +320,6 @@ public class MissionSelectController : MonoBehaviour {
                 DataManager.Instance.GetCurrentMission().missionData = MissionLocationController.GetCurrentlySelectedData();
             }
 
-            DataManager data = DataManager.Instance;
-            CurrentMission mission = data.GetCurrentMission();
-            MissionData mstuff = mission.missionData;
             controller.Init(DataManager.Instance.GetCurrentMission().missionData);
 
         } else if (panel is BattleSelectController) {
