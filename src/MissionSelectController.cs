@@ -359,10 +359,10 @@ public class MissionSelectController : MonoBehaviour {
     }
 
     private void ShowBotBattle() {
-        System.Collections.Generic.List<BotData> _bots =  DataManager.Instance.GetCurrentMission().bots;
+        System.Collections.Generic.List<BotData> bots =  DataManager.Instance.GetCurrentMission().bots;
         
         string botnames = string.Empty;
-        foreach (BotData data in _bots) {
+        foreach (BotData data in bots) {
             if (botnames != string.Empty) botnames += ",";
             botnames += data.Name;
         }
