@@ -116,14 +116,14 @@ public class Socket : MonoBehaviour {
             // On load they are kept. The children are copied to a list first because detaching
             // during indexed access would shift GetChild indices.
             if (partData == null) {
-                List<Transform> dolls = new List<Transform>();
+                List<Transform> children = new List<Transform>();
                 
                 int childCount = gameObject.transform.childCount;
                 for (int i = 0; i < childCount; i++) {
-                    dolls.Add(gameObject.transform.GetChild(i));
+                    children.Add(gameObject.transform.GetChild(i));
 
                 }
-                foreach (Transform t in dolls) {
+                foreach (Transform t in children) {
                     t.parent = null;
                 }
 
