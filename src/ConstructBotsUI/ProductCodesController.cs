@@ -76,7 +76,6 @@ namespace ConstructBotsUI
 			// to the decoder.
 			string[] lines = fileContent.Split(new char[] {'\n'});
 		
-			ProductCodesData pcd;
 			foreach(string line in lines)
 			{
 				
@@ -86,8 +85,7 @@ namespace ConstructBotsUI
 
 				if (MiniJSON.LastDecodeSuccessful())
 				{
-					pcd = new ProductCodesData(line);
-					_data.Add(pcd);
+					_data.Add(new ProductCodesData(line));
 				}
 			}
 		}
