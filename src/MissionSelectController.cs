@@ -320,9 +320,6 @@ public class MissionSelectController : MonoBehaviour {
                 DataManager.Instance.GetCurrentMission().missionData = MissionLocationController.GetCurrentlySelectedData();
             }
 
-            DataManager data = DataManager.Instance;
-            CurrentMission mission = data.GetCurrentMission();
-            MissionData mstuff = mission.missionData;
             controller.Init(DataManager.Instance.GetCurrentMission().missionData);
 
         } else if (panel is BattleSelectController) {
@@ -362,10 +359,10 @@ public class MissionSelectController : MonoBehaviour {
     }
 
     private void ShowBotBattle() {
-        System.Collections.Generic.List<BotData> _bots =  DataManager.Instance.GetCurrentMission().bots;
+        System.Collections.Generic.List<BotData> bots =  DataManager.Instance.GetCurrentMission().bots;
         
         string botnames = string.Empty;
-        foreach (BotData data in _bots) {
+        foreach (BotData data in bots) {
             if (botnames != string.Empty) botnames += ",";
             botnames += data.Name;
         }
