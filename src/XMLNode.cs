@@ -49,7 +49,7 @@ public class XMLNode : Hashtable {
                 // The cast below succeeds only if the stored list really is an XMLNodeList.
                 if (o is ArrayList) {
                     // save this list
-                    list = (XMLNodeList)((ArrayList)o);
+                    list = (XMLNodeList)o;
 
                     // set this flag so next iteration we jump into a specific
                     // node in the list
