@@ -30,8 +30,7 @@ public class AssetManager : MonoBehaviour {
 	public GameObject Instantiate(string prefabName)
 	{		
 		// A missing prefab yields null from Load, and Instantiate then throws.
-		GameObject go = (GameObject) Instantiate(Resources.Load(prefabName));
-		return go;
+		return (GameObject) Instantiate(Resources.Load(prefabName));
 	}
 	
 	public TextAsset LoadText(string textPath)
