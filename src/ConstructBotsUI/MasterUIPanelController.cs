@@ -104,23 +104,23 @@ namespace ConstructBotsUI
 			ClearServerHandlers();
 			CloseServerStatusPanel();
 			buttonHome.isEnabled = true;
-			string text = string.Format("{0}", hash["code"]);
-			if (text.Equals("200"))
+			string code = string.Format("{0}", hash["code"]);
+			if (code.Equals("200"))
 			{
-				ArrayList arrayList = hash["usernames"] as ArrayList;
-				if (arrayList != null)
+				ArrayList usernames = hash["usernames"] as ArrayList;
+				if (usernames != null)
 				{
-					GameObject gameObject = PanelUtil.instance.instantiateAndScalePanel(PrefabList.instance.NameTakenPrefab, panelContainer.transform, new Vector3(0f, 0f, -40f));
-					NameTakenController component = gameObject.GetComponent<NameTakenController>();
-					component.Init(arrayList);
+					GameObject nameTakenPanel = PanelUtil.instance.instantiateAndScalePanel(PrefabList.instance.NameTakenPrefab, panelContainer.transform, new Vector3(0f, 0f, -40f));
+					NameTakenController component = nameTakenPanel.GetComponent<NameTakenController>();
+					component.Init(usernames);
 					component.OnNameTakenEvent += HandleOnNameTakenEvent;
 					return;
 				}
 			}
-			string errorFromCode = Errors.instance.GetErrorFromCode(text);
+			string errorFromCode = Errors.instance.GetErrorFromCode(code);
 			string[] bindings = new string[]
 			{
-				text,
+				code,
 				errorFromCode
 			};
 			ErrorHandler.DisplayError("Error.Server", bindings);
@@ -244,8 +244,8 @@ namespace ConstructBotsUI
 		
 		private void ShowUserAgreement(GameObject go)
 		{
-			GameObject parent = PanelUtil.instance.instantiateAndScalePanel(PrefabList.instance.userAgreementPrefab, base.transform);
-			PrefabList.instance.LocalizeTextInGameObject(parent);
+			GameObject userAgreementPanel = PanelUtil.instance.instantiateAndScalePanel(PrefabList.instance.userAgreementPrefab, base.transform);
+			PrefabList.instance.LocalizeTextInGameObject(userAgreementPanel);
 		}
 		
 		private void SendRegistrationToServer(GameObject go)
@@ -504,13 +504,13 @@ namespace ConstructBotsUI
 		{
 			if (_previousPanel != null)
 			{
-				RegisterController component = _previousPanel.GetComponent<RegisterController>();
-				RegisterForm2Controller component2 = _currentPanel.GetComponent<RegisterForm2Controller>();
-				if (component2 != null)
+				RegisterController registerController = _previousPanel.GetComponent<RegisterController>();
+				RegisterForm2Controller registerForm2Controller = _currentPanel.GetComponent<RegisterForm2Controller>();
+				if (registerForm2Controller != null)
 				{
-					component2.onComplete -= SendRegistrationToServer;
-					component2.onViewUserAgreement -= ShowUserAgreement;
-					component.onComplete += ContinueRegistration;
+					registerForm2Controller.onComplete -= SendRegistrationToServer;
+					registerForm2Controller.onViewUserAgreement -= ShowUserAgreement;
+					registerController.onComplete += ContinueRegistration;
 				}
 				else
 				{
