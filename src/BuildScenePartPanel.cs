@@ -152,8 +152,8 @@ public class BuildScenePartPanel : PanelAbstract {
 		ShoppingCart cart = _sceneScript.GetShoppingCart();
 		List<PartData> parts = cart.GetParts();
 		foreach (Transform current in _infoViews) {
-			PartInfoViewScript part = current.gameObject.GetComponent<PartInfoViewScript>();
-			part.SetEquipped(parts.Contains(part.GetPartData()));
+			PartInfoViewScript view = current.gameObject.GetComponent<PartInfoViewScript>();
+			view.SetEquipped(parts.Contains(view.GetPartData()));
 		}
 		
 		UpdateBank();
@@ -296,14 +296,14 @@ Hide();
 	private void OnInsufficientFunds() {
 		// enable the fund panel.
 		
-		GameObject prefab = ConstructBotsUI.PanelUtil.instance.instantiateAndScalePanel(ConstructBotsUI.PrefabList.instance.needFundsPrefab, transform.parent);
-		Vector3 pos = prefab.transform.localPosition;
+		GameObject needFundsPanel = ConstructBotsUI.PanelUtil.instance.instantiateAndScalePanel(ConstructBotsUI.PrefabList.instance.needFundsPrefab, transform.parent);
+		Vector3 pos = needFundsPanel.transform.localPosition;
 		// z -101 puts the funds panel in front of this panel; the product codes panel sits at
 		// -102, in front of that.
 		pos.z = -101f;
-		prefab.transform.localPosition = pos;
+		needFundsPanel.transform.localPosition = pos;
 		
-		ConstructBotsUI.NeedFundsController nfc = prefab.GetComponent<ConstructBotsUI.NeedFundsController>();
+		ConstructBotsUI.NeedFundsController nfc = needFundsPanel.GetComponent<ConstructBotsUI.NeedFundsController>();
 		nfc.onViewProductCodes += OnViewProductCodes;
 	}
 	
