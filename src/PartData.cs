@@ -290,22 +290,22 @@ public class PartData
             _price = int.Parse(priceNode.GetValue("@value"));
         }
         //loc
-        XMLNode locNode2 = _descNode.GetNode("loc>0");
-        if (locNode2 != null)
+        XMLNode partLocNode = _descNode.GetNode("loc>0");
+        if (partLocNode != null)
         {
             _loc = new float[3];
-            _loc[0] = float.Parse(locNode2.GetValue("@x"), CultureInfo.InvariantCulture);
-            _loc[1] = float.Parse(locNode2.GetValue("@y"), CultureInfo.InvariantCulture);
-            _loc[2] = float.Parse(locNode2.GetValue("@z"), CultureInfo.InvariantCulture);
+            _loc[0] = float.Parse(partLocNode.GetValue("@x"), CultureInfo.InvariantCulture);
+            _loc[1] = float.Parse(partLocNode.GetValue("@y"), CultureInfo.InvariantCulture);
+            _loc[2] = float.Parse(partLocNode.GetValue("@z"), CultureInfo.InvariantCulture);
         }
         //rot
-        XMLNode rotNode2 = _descNode.GetNode("rot>0");
-        if (rotNode2 != null)
+        XMLNode partRotNode = _descNode.GetNode("rot>0");
+        if (partRotNode != null)
         {
             _rot = new float[3];
-            _rot[0] = float.Parse(rotNode2.GetValue("@x"), CultureInfo.InvariantCulture);
-            _rot[1] = float.Parse(rotNode2.GetValue("@y"), CultureInfo.InvariantCulture);
-            _rot[2] = float.Parse(rotNode2.GetValue("@z"), CultureInfo.InvariantCulture);
+            _rot[0] = float.Parse(partRotNode.GetValue("@x"), CultureInfo.InvariantCulture);
+            _rot[1] = float.Parse(partRotNode.GetValue("@y"), CultureInfo.InvariantCulture);
+            _rot[2] = float.Parse(partRotNode.GetValue("@z"), CultureInfo.InvariantCulture);
         }
     }
 
