@@ -39,10 +39,10 @@ public class PooledDraggableList : MonoBehaviour
   private Color RandomColor()
   {
     // Each channel is uniform in 0..1; the three-argument Color leaves alpha at 1.
-    float x = Random.Range(0f, 1f);
-    float y = Random.Range(0f, 1f);
-    float z = Random.Range(0f, 1f);
+    float r = Random.Range(0f, 1f);
+    float g = Random.Range(0f, 1f);
+    float b = Random.Range(0f, 1f);
 
-    return new Color(x, y, z);
+    return new Color(r, g, b);
   }
 }
