@@ -529,8 +529,7 @@ public class UserData
         int i = 0;
         foreach (PartData part in _unusedParts)
         {
-            Hashtable data = part.GetSimpleHashTable();
-            parts[i] = data;
+            parts[i] = part.GetSimpleHashTable();
             i++;
         }
         return parts;
