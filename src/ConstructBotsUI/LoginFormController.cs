@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 
 namespace ConstructBotsUI
@@ -42,13 +41,13 @@ namespace ConstructBotsUI
 		private void Start()
 		{
 			EventDelegateHelper eventDelegateHelper = _buttonLogin.gameObject.AddComponent<EventDelegateHelper>();
-			eventDelegateHelper.onClick = (EventDelegateHelper.ClickHandler)Delegate.Combine(eventDelegateHelper.onClick, new EventDelegateHelper.ClickHandler(Forward));
+			eventDelegateHelper.onClick += Forward;
 			eventDelegateHelper = _buttonRegister.gameObject.AddComponent<EventDelegateHelper>();
-			eventDelegateHelper.onClick = (EventDelegateHelper.ClickHandler)Delegate.Combine(eventDelegateHelper.onClick, new EventDelegateHelper.ClickHandler(registerClicked));
+			eventDelegateHelper.onClick += registerClicked;
 			eventDelegateHelper = _buttonForgot.gameObject.AddComponent<EventDelegateHelper>();
-			eventDelegateHelper.onClick = (EventDelegateHelper.ClickHandler)Delegate.Combine(eventDelegateHelper.onClick, new EventDelegateHelper.ClickHandler(forgotClicked));
+			eventDelegateHelper.onClick += forgotClicked;
             eventDelegateHelper = _buttonShowNamePicker.gameObject.AddComponent<EventDelegateHelper>();
-            eventDelegateHelper.onClick = (EventDelegateHelper.ClickHandler)Delegate.Combine(eventDelegateHelper.onClick, new EventDelegateHelper.ClickHandler(showNamePicker));
+            eventDelegateHelper.onClick += showNamePicker;
 		}
 		
 		public override void Back()
@@ -63,13 +62,13 @@ namespace ConstructBotsUI
 		public void OnDestroy()
 		{
 			EventDelegateHelper eventDelegateHelper = _buttonLogin.gameObject.GetComponent<EventDelegateHelper>();
-			eventDelegateHelper.onClick = (EventDelegateHelper.ClickHandler)Delegate.Remove(eventDelegateHelper.onClick, new EventDelegateHelper.ClickHandler(Forward));
+			eventDelegateHelper.onClick -= Forward;
 			eventDelegateHelper = _buttonRegister.gameObject.GetComponent<EventDelegateHelper>();
-			eventDelegateHelper.onClick = (EventDelegateHelper.ClickHandler)Delegate.Remove(eventDelegateHelper.onClick, new EventDelegateHelper.ClickHandler(registerClicked));
+			eventDelegateHelper.onClick -= registerClicked;
 			eventDelegateHelper = _buttonForgot.gameObject.GetComponent<EventDelegateHelper>();
-			eventDelegateHelper.onClick = (EventDelegateHelper.ClickHandler)Delegate.Remove(eventDelegateHelper.onClick, new EventDelegateHelper.ClickHandler(forgotClicked));
+			eventDelegateHelper.onClick -= forgotClicked;
             eventDelegateHelper = _buttonShowNamePicker.gameObject.GetComponent<EventDelegateHelper>();
-            eventDelegateHelper.onClick = (EventDelegateHelper.ClickHandler)Delegate.Remove(eventDelegateHelper.onClick, new EventDelegateHelper.ClickHandler(showNamePicker));
+            eventDelegateHelper.onClick -= showNamePicker;
 		}
 		
 		private void VerifyLogin()

@@ -63,11 +63,11 @@ namespace ConstructBotsUI
 			print("MasterUIPanelController.Start()");
 
 			EventDelegateHelper eventDelegateHelper = buttonForward.gameObject.AddComponent<EventDelegateHelper>();
-			eventDelegateHelper.onClick = (EventDelegateHelper.ClickHandler)Delegate.Combine(eventDelegateHelper.onClick, new EventDelegateHelper.ClickHandler(Forward));
+			eventDelegateHelper.onClick += Forward;
 			eventDelegateHelper = buttonBack.gameObject.AddComponent<EventDelegateHelper>();
-			eventDelegateHelper.onClick = (EventDelegateHelper.ClickHandler)Delegate.Combine(eventDelegateHelper.onClick, new EventDelegateHelper.ClickHandler(Back));
+			eventDelegateHelper.onClick += Back;
 			eventDelegateHelper = buttonHome.gameObject.AddComponent<EventDelegateHelper>();
-			eventDelegateHelper.onClick = (EventDelegateHelper.ClickHandler)Delegate.Combine(eventDelegateHelper.onClick, new EventDelegateHelper.ClickHandler(Home));
+			eventDelegateHelper.onClick += Home;
 		}
 		
 		private void OnDestroy()

@@ -22,9 +22,9 @@ namespace ConstructBotsUI
 		private void Start()
 		{
 			EventDelegateHelper eventDelegateHelper = _bar.gameObject.AddComponent<EventDelegateHelper>();
-			eventDelegateHelper.onClick = (EventDelegateHelper.ClickHandler)System.Delegate.Combine(eventDelegateHelper.onClick, new EventDelegateHelper.ClickHandler(Back));
+			eventDelegateHelper.onClick += Back;
 			eventDelegateHelper = _button.gameObject.AddComponent<EventDelegateHelper>();
-			eventDelegateHelper.onClick = (EventDelegateHelper.ClickHandler)System.Delegate.Combine(eventDelegateHelper.onClick, new EventDelegateHelper.ClickHandler(Register));
+			eventDelegateHelper.onClick += Register;
 			Hashtable hashtable = new Hashtable();
 			hashtable.Add("Y", _slideFromY);
 			hashtable.Add("time", _slideFromDuration);

@@ -22,9 +22,9 @@ namespace ConstructBotsUI
 		private void Start()
 		{
 			EventDelegateHelper eventDelegateHelper = _button.gameObject.AddComponent<EventDelegateHelper>();
-			eventDelegateHelper.onClick = (EventDelegateHelper.ClickHandler)System.Delegate.Combine(eventDelegateHelper.onClick, new EventDelegateHelper.ClickHandler(ViewProductCodes));
+			eventDelegateHelper.onClick += ViewProductCodes;
 			eventDelegateHelper = _bar.gameObject.AddComponent<EventDelegateHelper>();
-			eventDelegateHelper.onClick = (EventDelegateHelper.ClickHandler)System.Delegate.Combine(eventDelegateHelper.onClick, new EventDelegateHelper.ClickHandler(CloseWindow));
+			eventDelegateHelper.onClick += CloseWindow;
 			Hashtable hashtable = new Hashtable();
 			hashtable.Add("Y", _slideFromY);
 			hashtable.Add("time", _slideFromDuration);
