@@ -63,7 +63,7 @@ public class ScannerPageController : MonoBehaviour {
 	void ShowCodeEntryPanel(){
 		GameObject pObj = PanelUtil.instance.instantiateAndScalePanel(codeEntryPrefab, parentPanel);
 		CodeEntryController controller = 
-			pObj.GetComponent<CodeEntryController>() as CodeEntryController;
+			pObj.GetComponent<CodeEntryController>();
 		controller.CodeEnteredEvent += OnCodeEnteredEvent;
 	}
 	
@@ -140,7 +140,7 @@ public class ScannerPageController : MonoBehaviour {
 		}
 		
 		GameObject pObj = PanelUtil.instance.instantiateAndScalePanel(partsPackPrefab, parentPanel);
-		PartPackController controller = pObj.GetComponent<PartPackController>() as PartPackController;
+		PartPackController controller = pObj.GetComponent<PartPackController>();
 		controller.onComplete += HandlePartsPackSelectionComplete;
 		controller.PartPackDataList = ppList;
 		controller.onPartsSelected += HandlePartsPackSelected;
