@@ -59,15 +59,15 @@ public class TrackingUtil : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Rounds half up to a multiple of d measured from DateTime's tick origin. With 30 minutes,
+	/// Rounds half up to a multiple of interval measured from DateTime's tick origin. With 30 minutes,
 	/// 10:14 gives 10:00 and 10:15 gives 10:30.
 	/// </summary>
-	static DateTime RoundToNearestInterval(DateTime dt, TimeSpan d)
+	static DateTime RoundToNearestInterval(DateTime dt, TimeSpan interval)
 	{
-	    Int32 f = 0;
-	    double m = (double)(dt.Ticks % d.Ticks) / d.Ticks;
-	    if (m >= 0.5)	f = 1;
-	    return new DateTime((dt.Ticks / d.Ticks + f) * d.Ticks);
+	    Int32 roundUp = 0;
+	    double fraction = (double)(dt.Ticks % interval.Ticks) / interval.Ticks;
+	    if (fraction >= 0.5)	roundUp = 1;
+	    return new DateTime((dt.Ticks / interval.Ticks + roundUp) * interval.Ticks);
 	}
 	
 	/// <summary>
@@ -104,8 +104,8 @@ public class TrackingUtil : MonoBehaviour
 					                                                        	"(Ljava/lang/String;)V");
 					_debugValues["TrackWithContextDataPtr"] = _trackWithContextDataPtr.ToString();
 					
-					__trackLinkURLPtr = AndroidJNI.GetStaticMethodID(_javaClass, "__trackLinkURL", "(Ljava/lang/String;Ljava/lang/String;)V");
-					_debugValues["TrackLinkURLPtr"] = __trackLinkURLPtr.ToString();
+					_trackLinkURLPtr = AndroidJNI.GetStaticMethodID(_javaClass, "__trackLinkURL", "(Ljava/lang/String;Ljava/lang/String;)V");
+					_debugValues["TrackLinkURLPtr"] = _trackLinkURLPtr.ToString();
 					
                		_initialized = true;	
 				}
@@ -196,7 +196,7 @@ public class TrackingUtil : MonoBehaviour
 		object[] args = new object[2];
 		args[0] = new AndroidJavaObject("java.lang.String", new object[] { s }); 
 		args[1] = new AndroidJavaObject("java.lang.String", new object[] { locale });
-		AndroidJNI.CallStaticVoidMethod( _javaClass, __trackLinkURLPtr, AndroidJNIHelper.CreateJNIArgArray(args) );
+		AndroidJNI.CallStaticVoidMethod( _javaClass, _trackLinkURLPtr, AndroidJNIHelper.CreateJNIArgArray(args) );
 	}
 	
 	static bool _initialized = false;
@@ -206,5 +206,5 @@ public class TrackingUtil : MonoBehaviour
 	static IntPtr _javaClass;
 	static IntPtr _initMeasurementPtr;
 	static IntPtr _trackWithContextDataPtr;
-	static IntPtr __trackLinkURLPtr;
+	static IntPtr _trackLinkURLPtr;
 }
