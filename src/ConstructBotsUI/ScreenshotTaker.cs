@@ -64,9 +64,7 @@ namespace ConstructBotsUI
 
         private IEnumerator saveScreenshotToPhotoAlbum()
         {
-            string path = _filename;
-            
-            Debug.Log("***SCREENSHOT TAKER: path="+path);
+            Debug.Log("***SCREENSHOT TAKER: path="+_filename);
 
             if (!Directory.Exists(Application.persistentDataPath + "/" + _galleryPath + "/")) 
             {
@@ -84,7 +82,7 @@ namespace ConstructBotsUI
             // CaptureScreenshot takes a relative name and writes under persistentDataPath on
             // Android, so this matches the absolute path checked below. The file appears later,
             // not on return.
-            Application.CaptureScreenshot(_galleryPath+"/"+path);
+            Application.CaptureScreenshot(_galleryPath+"/"+_filename);
 
             int count = 0;
 
