@@ -142,15 +142,15 @@ public class BattlePageController : MonoBehaviour {
 	}
 	
     private void NextState() {
-        // BattleEnd is value 4, so nothing follows it.
-        if((int)_currentState >= 4)
+        // BattleEnd is the last state, so nothing follows it.
+        if(_currentState >= States.BattleEnd)
         	return;
         SetState((States)((int)_currentState + 1));
     }
     
     private void PreviousState() {
         // Game is value 1; going back from it would reach NullState, which has no panel.
-        if((int)_currentState <= 1)
+        if(_currentState <= States.Game)
         	return;
         SetState((States)((int)_currentState - 1));
     }
