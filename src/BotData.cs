@@ -296,7 +296,7 @@ public class BotData
 		// Faction is printed from the raw value, so Unknown shows as "decepticon". This is debug
 		// text only.
 		string value =  string.Format("[ BotData id={3} name={0} faction={1} partcount={2}", 
-		                               _name, (int)_faction==0 ? "autobot" : "decepticon",
+		                               _name, _faction==Factions.Autobot ? "autobot" : "decepticon",
 		                              _attachedParts.Count, _botId);
 
 		foreach (PartData pd in _attachedParts) {
