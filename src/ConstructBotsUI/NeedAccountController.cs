@@ -25,20 +25,20 @@ namespace ConstructBotsUI
 			eventDelegateHelper.onClick += Back;
 			eventDelegateHelper = _button.gameObject.AddComponent<EventDelegateHelper>();
 			eventDelegateHelper.onClick += Register;
-			Hashtable hashtable = new Hashtable();
-			hashtable.Add("Y", _slideFromY);
-			hashtable.Add("time", _slideFromDuration);
-			iTween.MoveFrom(base.gameObject, hashtable);
+			Hashtable args = new Hashtable();
+			args.Add("Y", _slideFromY);
+			args.Add("time", _slideFromDuration);
+			iTween.MoveFrom(base.gameObject, args);
 		}
 		
 		private void Back()
 		{
-			Hashtable hashtable = new Hashtable();
-			hashtable.Add("Y", _slideToY);
-			hashtable.Add("time", _slideToDuration);
-			hashtable.Add("onComplete", "onSlideComplete");
-			hashtable.Add("onCompleteTarget", base.gameObject);
-			iTween.MoveTo(base.gameObject, hashtable);
+			Hashtable args = new Hashtable();
+			args.Add("Y", _slideToY);
+			args.Add("time", _slideToDuration);
+			args.Add("onComplete", "onSlideComplete");
+			args.Add("onCompleteTarget", base.gameObject);
+			iTween.MoveTo(base.gameObject, args);
 		}
 		
 		private void Register()
